@@ -1,0 +1,10 @@
+namespace Game.Infrastructure.Core.Bootstrappers
+{
+    public class LobbyBootstrap : BaseBootstrap
+    {
+        protected override void Boot()
+        {
+
+        }
+    }
+}

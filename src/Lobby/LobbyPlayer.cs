@@ -1,0 +1,78 @@
+using Game.Infrastructure.Core.Services.LobbyPlayers;
+using Game.Infrastructure.Injection;
+using Game.Infrastructure.Networks;
+using Mirror;
+using Steamworks;
+
+namespace Game.Infrastructure.Core.Lobby
+{
+    public class LobbyPlayer : NetworkBehaviour
+    {
+        private ulong _id;
+        private string _name;
+        private bool _isReady;
+
+        [SyncVar] private ulong _playerId;
+
+        private GameNetworkManager _networkManager;
+
+        public ulong Id => _playerId;
+
+        public override void OnStartLocalPlayer()
+        {
+            _id = SteamUser.GetSteamID().m_SteamID;
+            _name = SteamFriends.GetPersonaName();
+
+            _networkManager = NetworkManager.singleton as GameNetworkManager;
+
+            CmdAddPlayerData(CreatePlayerData());
+        }
+
+        public void SetReady(bool isReady)
+        {
+            _isReady = isReady;
+            CmdUpdatePlayerData(CreatePlayerData());
+        }
+
+        public void StartGame()
+        {
+            if (!NetworkServer.active) return;
+
+            CmdStartGame();
+        }
+
+        private LobbyPlayerData CreatePlayerData()
+        {
+            return new LobbyPlayerData
+            {
+                Id = _id,
+                Name = _name,
+                IsReady = _isReady
+            };
+        }
+
+        #region Commands
+
+        private void CmdStartGame()
+        {
+            _networkManager.ServerLoadScene("Game");
+        }
+
+        [Command]
+        private void CmdUpdatePlayerData(LobbyPlayerData lobbyPlayer)
+        {
+            var lobbyPlayersService = ServiceLocator.G.Get<ILobbyPlayersService>();
+            lobbyPlayersService.UpdatePlayerData(lobbyPlayer);
+        }
+
+        [Command]
+        private void CmdAddPlayerData(LobbyPlayerData lobbyPlayer)
+        {
+            _playerId = lobbyPlayer.Id;
+            var lobbyPlayersService = ServiceLocator.G.Get<ILobbyPlayersService>();
+            lobbyPlayersService.RegisterPlayer(lobbyPlayer);
+        }
+
+        #endregion
+    }
+}

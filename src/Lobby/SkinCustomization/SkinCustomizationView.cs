@@ -1,0 +1,92 @@
+using System.Collections.Generic;
+using Game.Infrastructure.Injection;
+using Game.Infrastructure.Injection.ServiceLocator;
+using UnityEngine;
+using Game.Infrastructure.Utils;
+
+namespace Game.Infrastructure.Core.Lobby.SkinCustomization
+{
+	public class SkinCustomizationView : MonoBehaviour
+	{
+		private static readonly int MainTextSt = Shader.PropertyToID("_BaseMap_ST");
+
+		[SerializeField] private List<SerializedPair<GameObject, List<Renderer>>> _heads;
+		[SerializeField] private List<Renderer> _bodyMainRenderers;
+		[SerializeField] private int _colorsCount;
+
+		[Header("Choices")]
+		[SerializeField] private SkinCustomizationChoiceView _headChoice;
+		[SerializeField] private SkinCustomizationChoiceView _headColorChoice;
+		[SerializeField] private SkinCustomizationChoiceView _bodyMainColorChoice;
+
+		private SkinData _skinData;
+
+		private void Start()
+		{
+			_skinData = ServiceLocator.G.Get<ISkinCustomizationService>().GetSkinData();
+		
+			_headChoice.SetMax(_heads.Count - 1);
+			_headColorChoice.SetMax(_colorsCount - 1);
+			_bodyMainColorChoice.SetMax(_colorsCount - 1);
+
+			_headChoice.Selected += OnHeadChosen;
+			_headColorChoice.Selected += OnHeadColorChosen;
+			_bodyMainColorChoice.Selected += OnBodyMainColorChosen;
+		
+			OnHeadChosen(_skinData.Head);
+			OnHeadColorChosen(_skinData.HeadColor);
+			OnBodyMainColorChosen(_skinData.BodyColorMain);
+		
+			_headChoice.SetInitialChoice(_skinData.Head);
+			_headColorChoice.SetInitialChoice(_skinData.HeadColor);
+			_bodyMainColorChoice.SetInitialChoice(_skinData.BodyColorMain);
+		}
+
+		private void OnHeadChosen(int index)
+		{
+			foreach (var serializedPair in _heads)
+			{
+				serializedPair.Key.gameObject.SetActive(false);
+			}
+		
+			_skinData.Head = index;
+			_heads[index].Key.gameObject.SetActive(true);
+		}
+
+		private void OnHeadColorChosen(int index)
+		{
+			_skinData.HeadColor = index;
+
+			foreach (Renderer headRenderer in _heads[_skinData.Head].Value)
+			{
+				var block = new MaterialPropertyBlock();
+				headRenderer.GetPropertyBlock(block);
+				block.SetVector(MainTextSt,
+					new Vector4(1, 1, 0.25f * _skinData.HeadColor % 1, 0.25f + (0.25f * Mathf.RoundToInt(_skinData.HeadColor * 0.25f))));
+				headRenderer.SetPropertyBlock(block);
+			}
+		}
+
+		private void OnBodyMainColorChosen(int index)
+		{
+			_skinData.BodyColorMain = index;
+
+			foreach (Renderer bodyMainRenderer in _bodyMainRenderers)
+			{
+				var block = new MaterialPropertyBlock();
+				bodyMainRenderer.GetPropertyBlock(block);
+				block.SetVector(MainTextSt,
+					new Vector4(1, 1, 0.25f * _skinData.BodyColorMain % 1, 0.25f + (0.25f * Mathf.RoundToInt(_skinData.BodyColorMain * 0.25f))));
+				bodyMainRenderer.SetPropertyBlock(block);
+			}
+		}
+
+		private void OnDestroy()
+		{
+			ServiceLocator.G.Get<ISkinCustomizationService>().SetSkinData(_skinData);
+			_headChoice.Selected -= OnHeadChosen;
+			_headColorChoice.Selected -= OnHeadColorChosen;
+			_bodyMainColorChoice.Selected -= OnBodyMainColorChosen;
+		}
+	}
+}

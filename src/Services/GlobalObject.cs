@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Game.Infrastructure.Core.Services
+{
+    /// <summary>
+    /// Marker component with no members.
+    /// </summary>
+    public class GlobalObject : MonoBehaviour
+    {
+    }
+}
