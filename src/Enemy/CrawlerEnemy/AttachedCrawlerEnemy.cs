@@ -1,6 +1,5 @@
 using System.Threading;
 using Cysharp.Threading.Tasks;
-using Game.Infrastructure.Core.Enemy.Components;
 using Game.Infrastructure.Core.Interactions;
 using Game.Infrastructure.Core.Player;
 using Game.Infrastructure.Core.Player.Charge;

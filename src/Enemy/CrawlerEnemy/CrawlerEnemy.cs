@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Game.Infrastructure.Core.Enemy.Components;
 using Game.Infrastructure.Core.Enemy.CrawlerEnemy.States;
 using Game.Infrastructure.Core.StateMachine;
 using Mirror;

@@ -70,7 +70,7 @@ namespace Game.Infrastructure.Core.Interactions.World
         }
         
         [ClientRpc]
-        public void RpcPlaySound(int soundHash, float volume)
+        public void RpcPlaySound(int soundHash, float volume = 1f)
         {
             if (ItemData?.AudioConfig == null)
             {

@@ -14,6 +14,8 @@ using UnityEngine.UI;
 
 namespace Game.Infrastructure.Core.UI.Player
 {
+    using Ship = Game.Infrastructure.Core.Ship;
+
     /// <summary>
     /// Main gameplay overlay: health, timed close warning, arrival, payout, new-quota, overdue and
     /// lose notices, shown only while the local player is not spectating.

@@ -1,7 +1,6 @@
 using Game.Infrastructure.Core.Input;
 using Game.Infrastructure.Core.Lobby.SkinCustomization;
 using Game.Infrastructure.Core.Services.Audio;
-using Game.Infrastructure.Core.Services.SceneLoader;
 using Game.Infrastructure.Core.Services.Settings;
 using Game.Infrastructure.Injection;
 using Game.Infrastructure.Steamworks;

@@ -3,7 +3,6 @@ using System.Linq;
 using Game.Infrastructure.Core.Interactions.World.Actions.Base;
 using Game.Infrastructure.Utils;
 using UnityEngine;
-using UnityEngine.Serialization;
 
 namespace Game.Infrastructure.Core.Interactions.World.Actions.Battery
 {

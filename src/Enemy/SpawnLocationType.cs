@@ -1,0 +1,9 @@
+namespace Game.Infrastructure.Core.Enemy
+{
+    public enum SpawnLocationType
+    {
+        Floor,
+        Wall,
+        Ceiling
+    }
+}

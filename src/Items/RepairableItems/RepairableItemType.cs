@@ -1,0 +1,8 @@
+namespace Game.Infrastructure.Core.Items.RepairableItems
+{
+    public enum RepairableItemType
+    {
+        Hole,
+        Ventilation
+    }
+}

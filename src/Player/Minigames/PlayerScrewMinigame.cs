@@ -1,0 +1,82 @@
+using System.Threading;
+using Mirror;
+using UnityEngine;
+using UnityEngine.InputSystem;
+
+namespace Game.Infrastructure.Core.Player.Minigames
+{
+    /// <summary>
+    /// The owner turns a screw by circling the mouse: the mouse moves a pointer around a centre,
+    /// and every clockwise turn of it around the centre is fed to the target in turns (1 = a full
+    /// circle). The server side holds the token of the current use sound.
+    /// </summary>
+    public class PlayerScrewMinigame : NetworkBehaviour
+    {
+        [Tooltip("How far the pointer sits from the centre, in mouse delta units")]
+        [SerializeField] private float _radius = 100f;
+
+        private IRotaryMinigameTarget _target;
+        private Vector2 _pointer;
+        private CancellationTokenSource _audioTokenSource;
+
+        [TargetRpc]
+        public void TargetStartMinigame(NetworkBehaviour target)
+        {
+            _target = target as IRotaryMinigameTarget;
+            _pointer = new Vector2(0f, _radius);
+        }
+
+        [TargetRpc]
+        public void TargetStopMinigame()
+        {
+            _target = null;
+        }
+
+        /// <summary>
+        /// Cancels the previous use sound and returns the token for the next one.
+        /// </summary>
+        [Server]
+        public CancellationToken RefreshAudioToken()
+        {
+            StopAudio();
+            _audioTokenSource = new CancellationTokenSource();
+            return _audioTokenSource.Token;
+        }
+
+        [Server]
+        public void StopAudio()
+        {
+            _audioTokenSource?.Cancel();
+            _audioTokenSource?.Dispose();
+            _audioTokenSource = null;
+        }
+
+        private void Update()
+        {
+            if (_target == null || !isLocalPlayer || Mouse.current == null)
+                return;
+
+            var delta = Mouse.current.delta.ReadValue();
+
+            if (delta == Vector2.zero)
+                return;
+
+            var before = Mathf.Atan2(_pointer.y, _pointer.x) * Mathf.Rad2Deg;
+            // The pointer stays on the circle, so only movement around the centre turns it.
+            _pointer = (_pointer + delta).normalized * _radius;
+            var after = Mathf.Atan2(_pointer.y, _pointer.x) * Mathf.Rad2Deg;
+
+            // Clockwise on screen is a falling angle.
+            var turns = -Mathf.DeltaAngle(before, after) / 360f;
+
+            if (turns > 0f)
+                _target.AddProgressFromClient(turns);
+        }
+
+        private void OnDestroy()
+        {
+            _audioTokenSource?.Cancel();
+            _audioTokenSource?.Dispose();
+        }
+    }
+}

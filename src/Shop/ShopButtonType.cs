@@ -1,0 +1,9 @@
+namespace Game.Infrastructure.Core.Shop
+{
+    public enum ShopButtonType
+    {
+        Previous,
+        Next,
+        Buy
+    }
+}

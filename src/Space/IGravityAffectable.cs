@@ -1,0 +1,6 @@
+namespace Game.Infrastructure.Core.Space
+{
+    public interface IGravityAffectable
+    {
+    }
+}

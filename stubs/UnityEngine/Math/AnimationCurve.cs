@@ -1,0 +1,45 @@
+// Stand-in for UnityEngine.AnimationCurve and Keyframe (Unity engine): linear between keys, clamped at the ends.
+using System;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public struct Keyframe
+    {
+        public float time;
+        public float value;
+
+        public Keyframe(float time, float value) { this.time = time; this.value = value; }
+    }
+
+    [Serializable]
+    public class AnimationCurve
+    {
+        [SerializeField] private Keyframe[] m_Keys;
+
+        public AnimationCurve() : this(new Keyframe[0]) { }
+        public AnimationCurve(params Keyframe[] keys) => this.keys = keys;
+
+        public Keyframe[] keys
+        {
+            get => (Keyframe[])m_Keys.Clone();
+            set { m_Keys = (Keyframe[])(value ?? new Keyframe[0]).Clone(); Array.Sort(m_Keys, (a, b) => a.time.CompareTo(b.time)); }
+        }
+
+        public int length => m_Keys.Length;
+
+        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd) =>
+            new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
+
+        public float Evaluate(float time)
+        {
+            var k = m_Keys;
+            if (k.Length == 0) return 0f;
+            if (time <= k[0].time) return k[0].value;
+            for (int i = 1; i < k.Length; i++)
+                if (time <= k[i].time)
+                    return k[i - 1].value + (k[i].value - k[i - 1].value) * Mathf.InverseLerp(k[i - 1].time, k[i].time, time);
+            return k[k.Length - 1].value;
+        }
+    }
+}

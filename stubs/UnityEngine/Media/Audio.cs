@@ -1,0 +1,115 @@
+// Stand-in for UnityEngine.AudioClip, AudioSource and Microphone (Unity engine): silent clips, a play clock driven by the frame loop, a record of plays.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class AudioClip : Object
+    {
+        [SerializeField] private float _length;
+        internal AudioClip(string name, float length)
+        {
+            this.name = name;
+            _length = length;
+        }
+        public float length => _length;
+    }
+
+    public class AudioSource : Behaviour
+    {
+        internal static readonly List<StandIn.AudioPlay> Plays = new List<StandIn.AudioPlay>();
+        static readonly List<AudioSource> Sounding = new List<AudioSource>();
+
+        static AudioSource()
+        {
+            StandIn.Engine.AfterUpdate += Tick;
+            StandIn.Engine.Resetting += () => { Plays.Clear(); Sounding.Clear(); };
+        }
+
+        [SerializeField] private AudioClip _clip;
+        [SerializeField] private float _volume = 1f;
+        [SerializeField] private float _pitch = 1f;
+        [SerializeField] private bool _loop;
+        [SerializeField] private float _spatialBlend;
+        [SerializeField] private bool _mute;
+        bool _playing, _paused;
+        float _time;
+        readonly List<float> _oneShotsLeft = new List<float>();
+
+        public AudioClip clip { get => _clip; set => _clip = value; }
+        public float volume { get => _volume; set => _volume = Mathf.Clamp01(value); }
+        public float pitch { get => _pitch; set => _pitch = value; }
+        public bool loop { get => _loop; set => _loop = value; }
+        public float spatialBlend { get => _spatialBlend; set => _spatialBlend = Mathf.Clamp01(value); }
+        public bool mute { get => _mute; set => _mute = value; }
+        public float time { get => _time; set => _time = value; }
+        public bool isPlaying => (_playing && !_paused) || _oneShotsLeft.Count > 0;
+
+        public void Play()
+        {
+            if (_clip == null || !isActiveAndEnabled) return;
+            _playing = true;
+            _paused = false;
+            _time = 0f;
+            Plays.Add(new StandIn.AudioPlay(this, _clip, _volume, false));
+            Track();
+        }
+
+        public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
+        {
+            if (clip == null || !isActiveAndEnabled) return;
+            _oneShotsLeft.Add(clip.length);
+            Plays.Add(new StandIn.AudioPlay(this, clip, _volume * volumeScale, true));
+            Track();
+        }
+
+        public void Stop()
+        {
+            _playing = _paused = false;
+            _time = 0f;
+            _oneShotsLeft.Clear();
+        }
+
+        public void Pause() => _paused = _playing;
+
+        // Clips are silent: the output is all zeros.
+        public void GetOutputData(float[] samples, int channel) => Array.Clear(samples, 0, samples.Length);
+
+        void Track()
+        {
+            if (!Sounding.Contains(this)) Sounding.Add(this);
+        }
+
+        static void Tick()
+        {
+            float dt = Time.deltaTime;
+            foreach (var s in Sounding.ToArray())
+            {
+                if (s == null || !s.isActiveAndEnabled) s.Stop();
+                else s.Advance(dt * Mathf.Abs(s._pitch));
+                if (!s.isPlaying && !s._paused) Sounding.Remove(s);
+            }
+        }
+
+        void Advance(float dt)
+        {
+            for (int i = _oneShotsLeft.Count - 1; i >= 0; i--)
+                if ((_oneShotsLeft[i] -= dt) <= 0f) _oneShotsLeft.RemoveAt(i);
+            if (!_playing || _paused) return;
+            _time += dt;
+            float len = _clip != null ? _clip.length : 0f;
+            if (_time < len) return;
+            if (_loop && len > 0f) _time %= len;
+            else if (!_loop)
+            {
+                _playing = false;
+                _time = 0f;
+            }
+        }
+    }
+
+    public static class Microphone
+    {
+        public static string[] devices => StandIn.Media.MicrophoneDevices.ToArray();
+    }
+}
