@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using StandIn;
+using UnityEngine;
 using UnityEngine.SceneManagement;
 
 namespace Example
@@ -6,28 +8,50 @@ namespace Example
     /// <summary>
     /// The editor's part: the build scenes, each a method that creates what the scene holds with its
     /// inspector values, and the assets and prefabs they use. The start and the tests share it.
+    /// One class over several files: World.Start (Boot, MainMenu, Lobby, Game, ProjectContext),
+    /// World.Player, World.Items, World.Ship, World.Station.
     /// </summary>
     public static partial class World
     {
-        public static readonly string[] BuildScenes = { "Boot", "MainMenu", "Lobby", "Game", "GenerationTest" };
+        /// <summary>Prefabs the network manager may spawn; each builder adds its own.</summary>
+        public static readonly List<GameObject> NetworkPrefabs = new List<GameObject>();
 
-        /// <summary>Registers the build list, Resources and assets on a clean engine, then loads Boot.</summary>
+        public static GameObject PlayerPrefab;
+
+        /// <summary>Registers the assets, Resources and the build list on a clean engine, then loads Boot.</summary>
         public static void Load()
         {
+            NetworkPrefabs.Clear();
+            BuildPlayerPrefab();
+            BuildItemAssets();
+            BuildShipAssets();
+            BuildStationAssets();
+            BuildStartAssets();
             Scenes.Register("Boot", () => BuildBoot());
             Scenes.Register("MainMenu", () => BuildMainMenu());
             Scenes.Register("Lobby", () => BuildLobby());
             Scenes.Register("Game", () => BuildGame());
             Scenes.Register("GenerationTest", () => BuildGenerationTest());
-            RegisterAssets();
             SceneManager.LoadScene(0);
         }
 
-        static partial void RegisterAssets();
+        // World.Player
+        static partial void BuildPlayerPrefab();
+        // World.Items: item assets and prefabs; AddItemsToGame puts the item scene objects in the Game scene.
+        static partial void BuildItemAssets();
+        static partial void AddItemsToGame();
+        // World.Ship: ship, shop, printer, shredder, quota assets; AddShipToGame builds them into the Game scene.
+        static partial void BuildShipAssets();
+        static partial void AddShipToGame();
+        // World.Station: rooms, loot, repairables, enemies; the GenerationTest scene.
+        static partial void BuildStationAssets();
+        static partial void BuildGenerationTest();
+        // World.Start: ProjectContext resource, network manager, Boot, MainMenu, Lobby and the Game scene's
+        // services and UI (BuildGame calls AddItemsToGame and AddShipToGame).
+        static partial void BuildStartAssets();
         static partial void BuildBoot();
         static partial void BuildMainMenu();
         static partial void BuildLobby();
         static partial void BuildGame();
-        static partial void BuildGenerationTest();
     }
 }

@@ -30,6 +30,17 @@ namespace Game.Tests
 
         protected static void Run(float seconds) => Engine.Run(seconds, Frame);
 
+        /// <summary>From the start: Boot, the main menu's Host button, the lobby's Start button, into the Game scene.</summary>
+        protected static void HostGame()
+        {
+            Example.World.Load();
+            Run(1f);
+            Media.Click("HostButton");
+            Run(1f);
+            Media.Click("StartButton");
+            Run(1f);
+        }
+
         public void Dispose()
         {
             Engine.Logged -= OnLogged;
