@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Game.Infrastructure.Core.Interactions.World;
 using StandIn;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -17,6 +18,7 @@ namespace Example
         public static readonly List<GameObject> NetworkPrefabs = new List<GameObject>();
 
         public static GameObject PlayerPrefab;
+        public static ItemsDatabase ItemsDatabase;
 
         /// <summary>Registers the assets, Resources and the build list on a clean engine, then loads Boot.</summary>
         public static void Load()
@@ -35,9 +37,11 @@ namespace Example
             SceneManager.LoadScene(0);
         }
 
-        // World.Player
+        // World.Player: the game player prefab; AddPlayerUiToGame puts the player HUD in the Game scene.
         static partial void BuildPlayerPrefab();
-        // World.Items: item assets and prefabs; AddItemsToGame puts the item scene objects in the Game scene.
+        static partial void AddPlayerUiToGame();
+        // World.Items: item assets and prefabs (ItemsDatabase, public static fields for the others to use);
+        // AddItemsToGame puts the item scene objects in the Game scene.
         static partial void BuildItemAssets();
         static partial void AddItemsToGame();
         // World.Ship: ship, shop, printer, shredder, quota assets; AddShipToGame builds them into the Game scene.
@@ -47,7 +51,8 @@ namespace Example
         static partial void BuildStationAssets();
         static partial void BuildGenerationTest();
         // World.Start: ProjectContext resource, network manager, Boot, MainMenu, Lobby and the Game scene's
-        // services and UI (BuildGame calls AddItemsToGame and AddShipToGame).
+        // services and UI (BuildGame calls AddPlayerUiToGame,
+        // AddItemsToGame and AddShipToGame).
         static partial void BuildStartAssets();
         static partial void BuildBoot();
         static partial void BuildMainMenu();
