@@ -37,7 +37,7 @@ namespace Mirror
         public virtual void OnStartLocalPlayer() { }
         public virtual void OnStopLocalPlayer() { }
 
-        // ---- SyncVars: snapshot when the client side starts; at each sync point a changed field calls its hook (old, new) once ----
+        // ---- SyncVars: snapshot when the component wakes (else when the client side starts); at each sync point a changed field calls its hook (old, new) once ----
 
         sealed class SyncField { public FieldInfo field; public MethodInfo hook; }
         static readonly Dictionary<Type, SyncField[]> syncFields = new Dictionary<Type, SyncField[]>();
@@ -63,6 +63,7 @@ namespace Mirror
         }
 
         internal void SnapshotSyncVars() => syncValues = FieldsOf(GetType()).Select(f => f.field.GetValue(this)).ToArray();
+        internal void SnapshotSyncVarsOnce() { if (syncValues == null) SnapshotSyncVars(); }
 
         internal void SyncHooks()
         {

@@ -41,7 +41,7 @@ namespace Mirror
             if (isClient) return;
             isClient = true;
             isOwned = connectionToClient != null && connectionToClient == NetworkServer.localConnection;
-            foreach (var b in behaviours) b.SnapshotSyncVars();
+            foreach (var b in behaviours) b.SnapshotSyncVarsOnce();
             Each(b => b.OnStartClient());
             if (isLocalPlayer) Each(b => b.OnStartLocalPlayer());
         }
@@ -62,7 +62,7 @@ namespace Mirror
             StopClient();
             if (isServer) Each(b => b.OnStopServer());
             isServer = false;
-            NetworkServer.spawned.Remove(netId);
+            if (NetworkServer.spawned.TryGetValue(netId, out var self) && self == this) NetworkServer.spawned.Remove(netId);
             if (NetworkClient.localPlayer == this) NetworkClient.localPlayer = null;
             var conn = connectionToClient;
             if (conn != null)

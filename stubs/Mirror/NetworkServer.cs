@@ -57,7 +57,13 @@ namespace Mirror
         {
             if (obj == null) return;
             if (!active) { Debug.LogWarning("NetworkServer.Destroy() called without an active server."); return; }
-            if (obj.TryGetComponent(out NetworkIdentity identity)) identity.Unspawn();
+            if (obj.TryGetComponent(out NetworkIdentity identity))
+            {
+                // As Mirror's destroy (not reset): the object keeps its net id until it is gone at the frame's end.
+                uint netId = identity.netId;
+                identity.Unspawn();
+                identity.netId = netId;
+            }
             Object.Destroy(obj);
         }
 

@@ -188,6 +188,8 @@ namespace StandIn
             if (!b.awake)
             {
                 b.awake = true;
+                // SyncVars are snapshot as the component wakes, so a value set before Spawn calls its hook as on a host.
+                if (b is Mirror.NetworkBehaviour nb) nb.SnapshotSyncVarsOnce();
                 Send(b, "Awake");
                 if (b.destroyed || !IsLive(b.gameObject)) return;
             }

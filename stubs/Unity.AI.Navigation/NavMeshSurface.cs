@@ -22,7 +22,9 @@ namespace Unity.AI.Navigation
         public AsyncOperation UpdateNavMesh(NavMeshData data)
         {
             data.m_Built = true;
-            return new AsyncOperation();
+            var op = new AsyncOperation();
+            op.Complete();
+            return op;
         }
 
         void OnEnable() => AddData();

@@ -35,6 +35,9 @@ namespace UnityEngine
         public static event Action quitting;
         public static bool isPlaying => true;
 
+        // A clean engine is a fresh process: nothing stays subscribed to quitting.
+        static Application() => Engine.Resetting += () => quitting = null;
+
         public static string persistentDataPath
         {
             get

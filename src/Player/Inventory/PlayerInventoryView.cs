@@ -29,6 +29,7 @@ namespace Game.Infrastructure.Core.Player.Inventory
         private readonly int[] _knownItemIds = new int[4];
 
         private PlayerInventory _inventory;
+        private PlayerVisualHandsView _handsView;
         private IInputSystem _inputSystem;
         private ItemVisuals _fppVisuals;
         private int _fppItemId;
@@ -40,8 +41,11 @@ namespace Game.Infrastructure.Core.Player.Inventory
 
         public ReadOnlyReactiveProperty<float> ThrowMultiplier => _throwMultiplier;
 
-        private void Awake() =>
+        private void Awake()
+        {
             _inventory = GetComponent<PlayerInventory>();
+            _handsView = GetComponent<PlayerVisualHandsView>();
+        }
 
         public override void OnStartLocalPlayer()
         {
@@ -86,6 +90,7 @@ namespace Game.Infrastructure.Core.Player.Inventory
 
             IsChargingThrow = true;
             _throwMultiplier.Value = 0f;
+            SetAiming(true);
         }
 
         private void OnThrowFinished()
@@ -94,6 +99,7 @@ namespace Game.Infrastructure.Core.Player.Inventory
                 return;
 
             IsChargingThrow = false;
+            SetAiming(false);
             CmdThrow(_throwMultiplier.Value);
             _throwMultiplier.Value = 0f;
             ItemThrowed?.Invoke();
@@ -141,9 +147,23 @@ namespace Game.Infrastructure.Core.Player.Inventory
         private void OnCurrentSlotChanged(int index)
         {
             // The item that was being charged is no longer in hand.
+            if (IsChargingThrow)
+                SetAiming(false);
             IsChargingThrow = false;
             _throwMultiplier.Value = 0f;
             ShowFppItem();
+        }
+
+        /// <summary>
+        /// Charging a throw is aiming the item: the hands raise it and its visuals are told.
+        /// </summary>
+        private void SetAiming(bool aiming)
+        {
+            if (_handsView != null)
+                _handsView.CmdSetAiming(aiming);
+
+            if (_fppVisuals != null)
+                _fppVisuals.OnAimAction(aiming);
         }
 
         private void ShowFppItem()

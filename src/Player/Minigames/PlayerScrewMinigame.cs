@@ -1,4 +1,5 @@
 using System.Threading;
+using Game.Infrastructure.Core.Player.Camera;
 using Mirror;
 using UnityEngine;
 using UnityEngine.InputSystem;
@@ -8,12 +9,14 @@ namespace Game.Infrastructure.Core.Player.Minigames
     /// <summary>
     /// The owner turns a screw by circling the mouse: the mouse moves a pointer around a centre,
     /// and every clockwise turn of it around the centre is fed to the target in turns (1 = a full
-    /// circle). The server side holds the token of the current use sound.
+    /// circle); the camera does not look around meanwhile. The server side holds the token of the
+    /// current use sound.
     /// </summary>
     public class PlayerScrewMinigame : NetworkBehaviour
     {
         [Tooltip("How far the pointer sits from the centre, in mouse delta units")]
         [SerializeField] private float _radius = 100f;
+        [SerializeField] private PlayerCamera _playerCamera;
 
         private IRotaryMinigameTarget _target;
         private Vector2 _pointer;
@@ -24,12 +27,18 @@ namespace Game.Infrastructure.Core.Player.Minigames
         {
             _target = target as IRotaryMinigameTarget;
             _pointer = new Vector2(0f, _radius);
+
+            if (_playerCamera != null)
+                _playerCamera.enabled = false;
         }
 
         [TargetRpc]
         public void TargetStopMinigame()
         {
             _target = null;
+
+            if (_playerCamera != null)
+                _playerCamera.enabled = true;
         }
 
         /// <summary>
