@@ -25,6 +25,8 @@ namespace Example
         static partial void BuildPlayerPrefab()
         {
             var root = Assets.Prefab("GamePlayer");
+            // The enemies find players on the Player layer.
+            root.layer = PlayerLayer;
             var camera = PlayerPart("PlayerCamera", root, new Vector3(0f, 1.6f, 0f));
             camera.tag = "MainCamera";
             var fppAnchor = PlayerPart("FppAnchor", camera, new Vector3(0.3f, -0.3f, 0.5f));

@@ -36,8 +36,6 @@ namespace Example
         static partial void BuildStationAssets()
         {
             RoomPrefabs.Clear();
-            // The enemies find players on the Player layer (the project's layer settings; the prefab sets none).
-            if (PlayerPrefab != null) PlayerPrefab.layer = PlayerLayer;
 
             JunkLoot = Loot("JunkLoot", (Battery, 30), (Snack, 10));
             CrateLoot = Loot("CrateLoot", (Fuse, 10), (Tablet, 10));
