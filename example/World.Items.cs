@@ -346,11 +346,6 @@ namespace Example
             Assets.Set(missing.AddComponent<MissingItemIconView>(), "_iconImage", Ui(missing, "Icon").AddComponent<Image>());
         }
 
-        static GameObject Ui(GameObject parent, string name)
-        {
-            var go = new GameObject(name, typeof(RectTransform));
-            go.transform.SetParent(parent.transform, false);
-            return go;
-        }
+        static GameObject Ui(GameObject parent, string name) => UI(name, parent.transform);
     }
 }

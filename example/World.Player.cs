@@ -27,17 +27,17 @@ namespace Example
             var root = Assets.Prefab("GamePlayer");
             // The enemies find players on the Player layer.
             root.layer = PlayerLayer;
-            var camera = PlayerPart("PlayerCamera", root, new Vector3(0f, 1.6f, 0f));
+            var camera = Child(root, "PlayerCamera", new Vector3(0f, 1.6f, 0f));
             camera.tag = "MainCamera";
-            var fppAnchor = PlayerPart("FppAnchor", camera, new Vector3(0.3f, -0.3f, 0.5f));
-            var throwPoint = PlayerPart("ThrowPoint", camera, new Vector3(0f, 0f, 0.6f));
-            var model = PlayerPart("Model", root, Vector3.zero);
-            var jaw = PlayerPart("Jaw", model, new Vector3(0f, 1.5f, 0.1f));
-            var hands = PlayerPart("Hands", root, new Vector3(0f, 1.3f, 0.3f));
-            var itemAnchor = PlayerPart("ItemAnchor", hands, new Vector3(0f, 0f, 0.2f));
-            var attachPoint = PlayerPart("AttachPoint", root, new Vector3(0f, 1.6f, 0.1f));
+            var fppAnchor = Child(camera, "FppAnchor", new Vector3(0.3f, -0.3f, 0.5f));
+            var throwPoint = Child(camera, "ThrowPoint", new Vector3(0f, 0f, 0.6f));
+            var model = Child(root, "Model", Vector3.zero);
+            var jaw = Child(model, "Jaw", new Vector3(0f, 1.5f, 0.1f));
+            var hands = Child(root, "Hands", new Vector3(0f, 1.3f, 0.3f));
+            var itemAnchor = Child(hands, "ItemAnchor", new Vector3(0f, 0f, 0.2f));
+            var attachPoint = Child(root, "AttachPoint", new Vector3(0f, 1.6f, 0.1f));
             var sources = new[] { "LeftFoot", "RightFoot", "SuitNoise", "Effects", "Effects2D", "Voice" }
-                .ToDictionary(n => n, n => PlayerPart(n, root, Vector3.zero));
+                .ToDictionary(n => n, n => Child(root, n, Vector3.zero));
 
             root.AddComponent<NetworkIdentity>();
             root.AddComponent<NetworkTransformUnreliable>();
@@ -183,13 +183,6 @@ namespace Example
             Assets.Set(hud, "_staminaFillImage", UI("StaminaFill", t).AddComponent<Image>());
             Assets.Set(hud, "_staminaCanvas", UI("Stamina", t).AddComponent<CanvasGroup>());
             // InventoryView and ThrowItemView, which hide with the HUD while spectating, are in World.Items' ItemsCanvas.
-        }
-
-        static GameObject PlayerPart(string name, GameObject parent, Vector3 localPosition)
-        {
-            var part = PrefabChild(name, parent);
-            part.transform.localPosition = localPosition;
-            return part;
         }
 
         static List<AudioClip> PlayerClips(string name, int count) =>

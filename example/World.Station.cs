@@ -114,7 +114,7 @@ namespace Example
             LayerMask surfaces = 1 << SurfaceLayer, players = 1 << PlayerLayer;
 
             // Crawler: a trigger sphere that notices players, on Ignore Raycast so it blocks no aim.
-            CrawlerPrefab = StationNetPrefab("Crawler");
+            CrawlerPrefab = NetworkPrefab("Crawler");
             CrawlerPrefab.layer = 2;
             PrefabChild("Model", CrawlerPrefab).AddComponent<MeshRenderer>().sharedMaterial = Media.Material("Crawler");
             var sense = CrawlerPrefab.AddComponent<SphereCollider>();
@@ -126,7 +126,7 @@ namespace Example
             Assets.Set(crawler, "_playerLayer", players);
 
             // The crawler on a victim: its model and a collider a teammate aims at, the victim's own jumpscare.
-            AttachedCrawlerPrefab = StationNetPrefab("AttachedCrawler");
+            AttachedCrawlerPrefab = NetworkPrefab("AttachedCrawler");
             var model = PrefabChild("Model", AttachedCrawlerPrefab);
             var grip = model.AddComponent<BoxCollider>();
             grip.isTrigger = true;
@@ -149,7 +149,7 @@ namespace Example
             Assets.Set(crawler, "_thirdPersonAttachedPrefab", AttachedCrawlerPrefab);
 
             // Jelly: walks the navmesh.
-            JellyPrefab = StationNetPrefab("Jelly");
+            JellyPrefab = NetworkPrefab("Jelly");
             PrefabChild("Model", JellyPrefab).AddComponent<MeshRenderer>().sharedMaterial = Media.Material("Jelly");
             var agent = JellyPrefab.AddComponent<NavMeshAgent>();
             agent.speed = 2f;
@@ -170,14 +170,6 @@ namespace Example
             Assets.Set(enemy, "_animator", animator);
             Assets.Set(enemy, "_networkAnimator", networkAnimator);
             return enemy;
-        }
-
-        static GameObject StationNetPrefab(string name)
-        {
-            var go = Assets.Prefab(name);
-            go.AddComponent<NetworkIdentity>();
-            NetworkPrefabs.Add(go);
-            return go;
         }
 
         static RoomLootTable Loot(string name, params (ItemData item, int weight)[] entries)
@@ -242,12 +234,7 @@ namespace Example
 
         static Transform Point(Component room, string name, Vector3 localPosition) => Point(room.gameObject, name, localPosition);
 
-        static Transform Point(GameObject parent, string name, Vector3 localPosition)
-        {
-            var go = PrefabChild(name, parent);
-            go.transform.localPosition = localPosition;
-            return go.transform;
-        }
+        static Transform Point(GameObject parent, string name, Vector3 localPosition) => Child(parent, name, localPosition).transform;
 
         // Repairables of this type may go here, on the given wall points, with two spots for their tools.
         static void Repairs(SpaceStationRoom room, RepairableItemType type, params Vector3[] spots)
