@@ -279,12 +279,13 @@ namespace Game.Tests
             Run(2f);
             Assert.True(Shown("LosePanelPanel"));
 
-            // Leaving writes neither the quota nor the money again.
+            // Leaving writes neither the quota, the money nor the player's save again.
             Media.Click("LoseLeaveButton");
             Run(1f);
             Assert.False(NetworkServer.active);
             Assert.False(File.Exists(SavePath("quota_save.json")));
             Assert.False(File.Exists(SavePath("money_save.json")));
+            Assert.Empty(Directory.GetFiles(SavePath(""), "player_*"));
         }
 
         [Fact]

@@ -8,6 +8,7 @@ namespace Game.Infrastructure.Core.Quota
         event Action NewQuota;
         event Action ClientNewQuota;
         event Action ClientExpired;
+        event Action Lose;
         event Action ClientLose;
         event Action<int> DayPassed;
 

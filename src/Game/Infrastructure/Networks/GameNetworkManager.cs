@@ -5,6 +5,7 @@ using Cysharp.Threading.Tasks;
 using Game.Infrastructure.Core.Interactions.World;
 using Game.Infrastructure.Core.Lobby;
 using Game.Infrastructure.Core.Player;
+using Game.Infrastructure.Core.Quota;
 using Game.Infrastructure.Core.Services.Audio;
 using Game.Infrastructure.Core.Services.LobbyPlayers;
 using Game.Infrastructure.Core.UI.MessageHandler;
@@ -47,6 +48,7 @@ namespace Game.Infrastructure.Networks
         public bool GameStarted { get; private set; }
 
         private bool _stopping;
+        private bool _runLost;
 
         public async UniTask StartGame()
         {
@@ -109,7 +111,18 @@ namespace Game.Infrastructure.Networks
         {
             base.OnStartServer();
             _stopping = false;
+            _runLost = false;
             GameStarted = false;
+        }
+
+        public override void OnServerSceneChanged(string sceneName)
+        {
+            base.OnServerSceneChanged(sceneName);
+
+            // A lost run wipes the player saves with the quota, so they are not written again.
+            var quota = ServiceLocator.G.Get<IQuotaService>();
+            if (quota != null)
+                quota.Lose += () => _runLost = true;
         }
 
         public override void OnStartClient()
@@ -183,7 +196,7 @@ namespace Game.Infrastructure.Networks
 
         private void SavePlayer(NetworkIdentity identity)
         {
-            if (!identity.TryGetComponent(out PlayerSaves saves)) return;
+            if (_runLost || !identity.TryGetComponent(out PlayerSaves saves)) return;
 
             var data = saves.GetData();
             if (string.IsNullOrEmpty(data.SteamId)) return;
