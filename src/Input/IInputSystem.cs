@@ -18,7 +18,6 @@ namespace Game.Infrastructure.Core.Input
         event Action PlayerCrouchFinished;
         event Action PlayerThrowStarted;
         event Action PlayerThrowFinished;
-        event Action PlayerBackPerformed;
         event Action PlayerAltUseStarted;
         event Action PlayerAltUseCanceled;
 
@@ -36,11 +35,7 @@ namespace Game.Infrastructure.Core.Input
         event Action VoiceTalkPerformed;
         event Action VoiceTalkFinished;
 
-        event Action SwitchedToUI;
-        event Action SwitchedToGameplay;
-
         Vector2 MoveDirection { get; }
-        bool UsePerforming { get; }
 
         void SwitchToUI();
         void SwitchToGameplay();

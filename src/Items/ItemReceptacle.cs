@@ -33,9 +33,8 @@ namespace Game.Infrastructure.Core.Items
                 body.useGravity = false;
             }
 
-            var anchor = _anchor != null ? _anchor : transform;
-            item.transform.position = anchor.position;
-            item.transform.rotation = anchor.rotation;
+            item.transform.position = _anchor.position;
+            item.transform.rotation = _anchor.rotation;
 
             worldItem.Destroyed += OnHeldDestroyed;
             _occupied = true;

@@ -15,7 +15,6 @@ namespace Cysharp.Threading.Tasks
         Action continuations;
 
         public bool IsCompleted => state != Pending;
-        public bool IsCanceled => state == Canceled;
         public Exception Fault => state == Faulted ? error.SourceException : null;
 
         public void SetResult() => Complete(Succeeded, null);

@@ -14,19 +14,18 @@ namespace Cysharp.Threading.Tasks
 
         internal UniTask(Promise promise) { this.promise = promise; }
 
-        public static UniTask CompletedTask => default;
         public static UniTask<T> FromResult<T>(T value) => new UniTask<T>(value);
 
-        public static UniTask Delay(int millisecondsDelay, CancellationToken cancellationToken = default) =>
+        public static UniTask Delay(int millisecondsDelay, CancellationToken cancellationToken) =>
             WaitSeconds(millisecondsDelay / 1000.0, cancellationToken);
 
         public static UniTask Delay(TimeSpan delayTimeSpan, CancellationToken cancellationToken = default) =>
             WaitSeconds(delayTimeSpan.TotalSeconds, cancellationToken);
 
-        public static UniTask WaitForSeconds(float duration, CancellationToken cancellationToken = default) =>
+        public static UniTask WaitForSeconds(float duration, CancellationToken cancellationToken) =>
             WaitSeconds(duration, cancellationToken);
 
-        public static UniTask WaitUntil(Func<bool> predicate, CancellationToken cancellationToken = default) =>
+        public static UniTask WaitUntil(Func<bool> predicate, CancellationToken cancellationToken) =>
             PlayerLoop.Add(predicate, cancellationToken);
 
         public static UniTask Yield() => PlayerLoop.Add(() => true, default);

@@ -1,4 +1,4 @@
-// Stand-in for UniTask's Unity extensions (Cysharp UniTask): AsyncOperation awaiting and GetCancellationTokenOnDestroy.
+// Stand-in for UniTask's Unity extensions (Cysharp UniTask): AsyncOperation.ToUniTask and GetCancellationTokenOnDestroy.
 using System.Threading;
 using UnityEngine;
 
@@ -8,8 +8,6 @@ namespace Cysharp.Threading.Tasks
     {
         public static UniTask ToUniTask(this AsyncOperation asyncOperation) =>
             asyncOperation.isDone ? default : PlayerLoop.Add(() => asyncOperation.isDone, default);
-
-        public static UniTask.Awaiter GetAwaiter(this AsyncOperation asyncOperation) => asyncOperation.ToUniTask().GetAwaiter();
 
         public static CancellationToken GetCancellationTokenOnDestroy(this MonoBehaviour monoBehaviour) =>
             monoBehaviour.destroyCancellationToken;

@@ -7,9 +7,9 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
 
-    public enum Ease { Unset, Linear, InQuad, OutQuad, InOutQuad }
+    public enum Ease { InQuad, OutQuad }
 
-    public enum LoopType { Restart, Yoyo, Incremental }
+    public enum LoopType { Restart, Yoyo }
 
     public static class DOTween
     {
@@ -24,7 +24,6 @@ namespace DG.Tweening
         public static Sequence Sequence() => new Sequence();
 
         internal static void Add(Tween t) => Active.Add(t);
-        internal static int Count => Active.Count;
 
         static void Tick()
         {
@@ -37,11 +36,11 @@ namespace DG.Tweening
 
     public abstract class Tween
     {
-        internal float Duration, Delay;
+        internal float Duration;
         internal int Loops = 1;
         internal LoopType LoopType;
         internal Ease Ease = Ease.OutQuad;
-        internal TweenCallback Completed, Updated;
+        internal TweenCallback Completed;
         internal bool Nested, Killed;
         internal float LastLocal = -1f;
         float _time;
@@ -49,19 +48,10 @@ namespace DG.Tweening
         internal Tween() => DOTween.Add(this);
 
         // Plays in a loop; a nested tween's infinite loops count as one, as DOTween does.
-        internal int LoopCount => Loops == 0 || (Loops < 0 && Nested) ? 1 : Loops;
+        internal int LoopCount => Loops < 0 && Nested ? 1 : Loops;
         internal float NestedDuration => Duration * LoopCount;
 
-        public void Kill(bool complete = false)
-        {
-            if (Killed) return;
-            if (complete && LoopCount > 0)
-            {
-                Goto(Duration * LoopCount);
-                Completed?.Invoke();
-            }
-            Killed = true;
-        }
+        public void Kill() => Killed = true;
 
         internal void Update(float dt)
         {
@@ -71,19 +61,15 @@ namespace DG.Tweening
                 return;
             }
             _time += dt;
-            float elapsed = _time - Delay;
-            if (elapsed < 0f) return;
-            Goto(elapsed);
-            if (Killed) return;
-            Updated?.Invoke();
-            if (LoopCount > 0 && elapsed >= Duration * LoopCount)
+            Goto(_time);
+            if (LoopCount > 0 && _time >= Duration * LoopCount)
             {
                 Killed = true;
                 Completed?.Invoke();
             }
         }
 
-        // elapsed: time since the tween started, delay excluded.
+        // elapsed: time since the tween started.
         internal void Goto(float elapsed)
         {
             LastLocal = elapsed;
@@ -106,16 +92,7 @@ namespace DG.Tweening
         internal abstract void Render(float position, int loop, bool backwards);
         internal virtual bool TargetGone() => false;
 
-        internal float Eased(float p)
-        {
-            switch (Ease)
-            {
-                case Ease.Linear: return p;
-                case Ease.InQuad: return p * p;
-                case Ease.InOutQuad: return p < 0.5f ? 2f * p * p : 1f - 2f * (1f - p) * (1f - p);
-                default: return p * (2f - p);
-            }
-        }
+        internal float Eased(float p) => Ease == Ease.InQuad ? p * p : p * (2f - p);
     }
 
     // A float property of a target tweened from its value when the tween starts to an end value.
@@ -153,32 +130,15 @@ namespace DG.Tweening
     public sealed class Sequence : Tween
     {
         readonly List<(float at, Tween tween)> _tweens = new List<(float, Tween)>();
-        readonly List<(float at, TweenCallback callback)> _callbacks = new List<(float, TweenCallback)>();
-        float _lastStart, _lastTime = -1f;
         int _lastLoop = -1;
 
-        internal Sequence() => Ease = Ease.Linear;
+        internal Sequence() { }
 
-        public Sequence Append(Tween t) => Insert(Duration, t);
-        public Sequence Join(Tween t) => Insert(_lastStart, t);
-        public Sequence Insert(float atPosition, Tween t)
+        public Sequence Append(Tween t)
         {
             t.Nested = true;
-            _lastStart = atPosition;
-            _tweens.Add((atPosition + t.Delay, t));
-            Duration = Mathf.Max(Duration, atPosition + t.Delay + t.NestedDuration);
-            return this;
-        }
-        public Sequence AppendInterval(float interval)
-        {
-            _lastStart = Duration;
-            Duration += interval;
-            return this;
-        }
-        public Sequence AppendCallback(TweenCallback callback)
-        {
-            _lastStart = Duration;
-            _callbacks.Add((Duration, callback));
+            _tweens.Add((Duration, t));
+            Duration += t.NestedDuration;
             return this;
         }
 
@@ -199,7 +159,6 @@ namespace DG.Tweening
                     for (int k = _tweens.Count - 1; k >= 0; k--)
                         if (_tweens[k].tween.LastLocal > 0f) _tweens[k].tween.Goto(0f);
                 _lastLoop = loop;
-                _lastTime = -1f;
             }
             // Children reached so far move to their local time; going backwards, the later ones first.
             for (int k = 0; k < _tweens.Count; k++)
@@ -210,10 +169,6 @@ namespace DG.Tweening
                 local = Mathf.Clamp(local, 0f, t.NestedDuration);
                 if (local != t.LastLocal) t.Goto(local);
             }
-            if (!backwards)
-                foreach (var (at, callback) in _callbacks.ToArray())
-                    if (at > _lastTime && at <= time && !Killed) callback();
-            _lastTime = time;
         }
     }
 
@@ -224,26 +179,15 @@ namespace DG.Tweening
             t.Ease = ease;
             return t;
         }
-        public static T SetLoops<T>(this T t, int loops) where T : Tween => t.SetLoops(loops, LoopType.Restart);
         public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween
         {
             t.Loops = loops;
             t.LoopType = loopType;
             return t;
         }
-        public static T SetDelay<T>(this T t, float delay) where T : Tween
-        {
-            t.Delay = delay;
-            return t;
-        }
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween
         {
             t.Completed = action;
-            return t;
-        }
-        public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween
-        {
-            t.Updated = action;
             return t;
         }
     }

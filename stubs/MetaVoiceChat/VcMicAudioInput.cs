@@ -9,27 +9,15 @@ namespace MetaVoiceChat.Input.Mic
         /// <summary>The device recorded from; null is the system default.</summary>
         public string SelectedDevice { get; private set; }
         public bool IsRecording { get; private set; }
-        /// <summary>How many times recording (re)started.</summary>
-        public int RecordingStarts { get; private set; }
 
-        private void OnEnable() => StartRecording();
+        private void OnEnable() => IsRecording = true;
         private void OnDisable() => IsRecording = false;
 
-        public void SetSelectedDevice(string device)
-        {
-            SelectedDevice = device;
-            if (IsRecording) StartRecording();
-        }
+        public void SetSelectedDevice(string device) => SelectedDevice = device;
 
         public void RestartRecording()
         {
-            if (isActiveAndEnabled) StartRecording();
-        }
-
-        void StartRecording()
-        {
-            IsRecording = true;
-            RecordingStarts++;
+            if (isActiveAndEnabled) IsRecording = true;
         }
     }
 }

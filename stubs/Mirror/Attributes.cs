@@ -13,7 +13,6 @@ namespace Mirror
     [AttributeUsage(AttributeTargets.Method)] public class TargetRpcAttribute : Attribute { }
     [AttributeUsage(AttributeTargets.Method)] public class ServerAttribute : Attribute { }
     [AttributeUsage(AttributeTargets.Method)] public class ServerCallbackAttribute : Attribute { }
-    [AttributeUsage(AttributeTargets.Method)] public class ClientAttribute : Attribute { }
     [AttributeUsage(AttributeTargets.Method)] public class ClientCallbackAttribute : Attribute { }
 
     public interface NetworkMessage { }

@@ -28,7 +28,6 @@ namespace Mirror
         public bool isOwned => netIdentity != null && netIdentity.isOwned;
         public uint netId => netIdentity != null ? netIdentity.netId : 0;
         public NetworkConnectionToClient connectionToClient => netIdentity != null ? netIdentity.connectionToClient : null;
-        public NetworkConnection connectionToServer => isClient ? NetworkClient.connection : null;
 
         public virtual void OnStartServer() { }
         public virtual void OnStopServer() { }
@@ -41,11 +40,11 @@ namespace Mirror
 
         sealed class SyncField { public FieldInfo field; public MethodInfo hook; }
         static readonly Dictionary<Type, SyncField[]> syncFields = new Dictionary<Type, SyncField[]>();
+        const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
         static SyncField[] FieldsOf(Type type)
         {
             if (syncFields.TryGetValue(type, out var r)) return r;
-            const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
             var list = new List<SyncField>();
             for (var t = type; t != null && t != typeof(NetworkBehaviour); t = t.BaseType)
                 list.InsertRange(0, t.GetFields(flags).Select(f => (f, a: f.GetCustomAttribute<SyncVarAttribute>())).Where(x => x.a != null)
@@ -55,15 +54,13 @@ namespace Mirror
 
         static MethodInfo FindHook(Type type, string name, Type fieldType)
         {
-            const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
             for (var t = type; t != null; t = t.BaseType)
                 foreach (var m in t.GetMethods(flags))
                     if (m.Name == name && m.GetParameters().Length == 2 && m.GetParameters().All(p => p.ParameterType == fieldType)) return m;
             throw new MissingMethodException(type.FullName, $"{name}({fieldType.Name} oldValue, {fieldType.Name} newValue)");
         }
 
-        internal void SnapshotSyncVars() => syncValues = FieldsOf(GetType()).Select(f => f.field.GetValue(this)).ToArray();
-        internal void SnapshotSyncVarsOnce() { if (syncValues == null) SnapshotSyncVars(); }
+        internal void SnapshotSyncVarsOnce() { if (syncValues == null) syncValues = FieldsOf(GetType()).Select(f => f.field.GetValue(this)).ToArray(); }
 
         internal void SyncHooks()
         {

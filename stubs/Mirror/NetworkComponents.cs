@@ -10,7 +10,6 @@ namespace Mirror
 
         public void SetTrigger(string triggerName) => animator.SetTrigger(triggerName);
         public void SetTrigger(int hash) => animator.SetTrigger(hash);
-        public void ResetTrigger(int hash) => animator.ResetTrigger(hash);
     }
 
     // The transform is already where the server put it.

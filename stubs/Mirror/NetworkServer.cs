@@ -1,5 +1,4 @@
-// Stand-in for Mirror.NetworkServer (Mirror): the host's server half in one process: spawning, connections, message handlers.
-using System;
+// Stand-in for Mirror.NetworkServer (Mirror): the host's server half in one process: spawning, connections, SendToAll.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -15,19 +14,10 @@ namespace Mirror
         public static readonly Dictionary<uint, NetworkIdentity> spawned = new Dictionary<uint, NetworkIdentity>();
 
         internal static NetworkConnectionToClient localConnection;
-        static readonly Dictionary<Type, Delegate> handlers = new Dictionary<Type, Delegate>();
         static uint nextNetId = 1;
         static int nextConnectionId = 1;
 
         static NetworkServer() => StandIn.Network.Init();
-
-        public static void RegisterHandler<T>(Action<NetworkConnectionToClient, T> handler, bool requireAuthentication = true)
-            where T : struct, NetworkMessage => handlers[typeof(T)] = handler;
-
-        internal static void Invoke<T>(NetworkConnectionToClient conn, T message) where T : struct, NetworkMessage
-        {
-            if (active && handlers.TryGetValue(typeof(T), out var h)) ((Action<NetworkConnectionToClient, T>)h)(conn, message);
-        }
 
         public static void SendToAll<T>(T message) where T : struct, NetworkMessage
         {
@@ -67,18 +57,17 @@ namespace Mirror
             Object.Destroy(obj);
         }
 
-        public static bool AddPlayerForConnection(NetworkConnectionToClient conn, GameObject player)
+        public static void AddPlayerForConnection(NetworkConnectionToClient conn, GameObject player)
         {
             if (!player.TryGetComponent(out NetworkIdentity identity))
             {
                 Debug.LogWarning($"AddPlayer: playerGameObject has no NetworkIdentity. Please add a NetworkIdentity to {player}");
-                return false;
+                return;
             }
-            if (conn.identity != null) { Debug.Log("AddPlayer: player object already exists"); return false; }
+            if (conn.identity != null) { Debug.Log("AddPlayer: player object already exists"); return; }
             conn.identity = identity;
             if (conn == localConnection) NetworkClient.localPlayer = identity;
             if (identity.netId == 0) SpawnIdentity(identity, conn);
-            return true;
         }
 
         public static void DestroyPlayerForConnection(NetworkConnectionToClient conn)
@@ -140,7 +129,6 @@ namespace Mirror
             active = false;
             connections.Clear();
             spawned.Clear();
-            handlers.Clear();
             localConnection = null;
             nextNetId = 1;
             nextConnectionId = 1;

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace Mirror
 {
-    public class SyncList<T> : IList<T>, IReadOnlyList<T>
+    public class SyncList<T> : IEnumerable<T>
     {
         readonly List<T> items = new List<T>();
 
@@ -14,7 +14,6 @@ namespace Mirror
         public Action<int, T> OnRemove;         // index, removed item
 
         public int Count => items.Count;
-        public bool IsReadOnly => false;
 
         public T this[int index]
         {
@@ -28,13 +27,10 @@ namespace Mirror
             }
         }
 
-        public void Add(T item) => Insert(items.Count, item);
-
-        // An insert is announced like an add at that index.
-        public void Insert(int index, T item)
+        public void Add(T item)
         {
-            items.Insert(index, item);
-            OnAdd?.Invoke(index);
+            items.Add(item);
+            OnAdd?.Invoke(items.Count - 1);
         }
 
         public void RemoveAt(int index)
@@ -44,37 +40,16 @@ namespace Mirror
             OnRemove?.Invoke(index, old);
         }
 
-        public bool Remove(T item)
-        {
-            int i = items.IndexOf(item);
-            if (i < 0) return false;
-            RemoveAt(i);
-            return true;
-        }
-
-        // Announced as one removal per item, last first.
-        public void Clear()
-        {
-            for (int i = items.Count - 1; i >= 0; i--) RemoveAt(i);
-        }
-
         public int FindIndex(Predicate<T> match) => items.FindIndex(match);
-        public int IndexOf(T item) => items.IndexOf(item);
-        public bool Contains(T item) => items.Contains(item);
-        public void CopyTo(T[] array, int arrayIndex) => items.CopyTo(array, arrayIndex);
-        public List<T>.Enumerator GetEnumerator() => items.GetEnumerator();
-        IEnumerator<T> IEnumerable<T>.GetEnumerator() => items.GetEnumerator();
+        public IEnumerator<T> GetEnumerator() => items.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => items.GetEnumerator();
     }
 
-    public class SyncHashSet<T> : IEnumerable<T>
+    public class SyncHashSet<T>
     {
         readonly HashSet<T> items = new HashSet<T>();
 
         public Action<T> OnAdd;
-        public Action<T> OnRemove;
-
-        public int Count => items.Count;
 
         public bool Add(T item)
         {
@@ -83,16 +58,7 @@ namespace Mirror
             return true;
         }
 
-        public bool Remove(T item)
-        {
-            if (!items.Remove(item)) return false;
-            OnRemove?.Invoke(item);
-            return true;
-        }
-
         public bool Contains(T item) => items.Contains(item);
         public HashSet<T>.Enumerator GetEnumerator() => items.GetEnumerator();
-        IEnumerator<T> IEnumerable<T>.GetEnumerator() => items.GetEnumerator();
-        IEnumerator IEnumerable.GetEnumerator() => items.GetEnumerator();
     }
 }

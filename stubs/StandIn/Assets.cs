@@ -47,8 +47,6 @@ namespace StandIn
         static object Convert(object value, Type t)
         {
             if (value == null || t.IsInstanceOfType(value)) return value;
-            if (t.IsEnum) return Enum.ToObject(t, value);
-            if (t.IsPrimitive && value is IConvertible) return System.Convert.ChangeType(value, t);
             var e = Serialized.ElementOf(t);
             if (e != null && value is IEnumerable items)
             {

@@ -4,7 +4,7 @@
 //   Engine.Reset()                       destroy everything, forget scenes, build list and resources, time 0, raise Resetting
 //   Engine.Quit()                        raise Application.quitting
 //   Engine.Frame                         frames stepped since Reset
-//   Engine events FrameStarted, PhysicsStep, AfterUpdate, NetworkSync, FrameEnded, Resetting; Logged(LogType, text)
+//   Engine events FrameStarted, PhysicsStep, AfterUpdate, NetworkSync, Resetting; Logged(LogType, text)
 //   Scenes.Register(name, build)         build list (index = registration order); build creates the scene's objects
 //   Assets.Prefab(name)                  a GameObject in no scene that gets no messages
 //   Assets.Create<T>(name) / Validate(o) host-made ScriptableObject / call its OnValidate as the editor does
@@ -28,7 +28,6 @@ namespace StandIn
         public static event Action<float> PhysicsStep;
         public static event Action AfterUpdate;
         public static event Action NetworkSync;
-        public static event Action FrameEnded;
         public static event Action<LogType, string> Logged;
         public static int Frame { get; private set; }
 
@@ -73,10 +72,9 @@ namespace StandIn
             Call("LateUpdate");
             Raise(NetworkSync);
             EndOfFrame();
-            Raise(FrameEnded);
         }
 
-        public static void Run(float seconds, float deltaTime = 1f / 60f)
+        public static void Run(float seconds, float deltaTime)
         {
             int n = (int)Math.Ceiling(seconds / deltaTime - 1e-4);
             for (int i = 0; i < n; i++) Step(deltaTime);
@@ -120,15 +118,7 @@ namespace StandIn
             }
         }
 
-        // ---- components on live objects (physics, navmesh, audio use this) ----
-
-        internal static IEnumerable<T> Live<T>()
-        {
-            foreach (var go in Objects.ToArray())
-                if (IsLive(go))
-                    for (int i = 0; i < go.components.Count; i++)
-                        if (go.components[i] is T t && !go.components[i].destroyed) yield return t;
-        }
+        // ---- live objects ----
 
         internal static bool InLoadedScene(GameObject go) =>
             !go.destroyed && go.sceneData != null && go.sceneData != Scenes.Building && go.sceneData.loaded;

@@ -1,7 +1,6 @@
-// Host side of the media stand-ins: placeholder assets, clicking UI by object name, reading animator, audio, VFX and tween state.
+// Host side of the media stand-ins: placeholder assets, clicking UI by object name, reading animator, audio and VFX state.
 using System.Collections.Generic;
 using System.Linq;
-using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.VFX;
@@ -44,7 +43,7 @@ namespace StandIn
         public static Texture2D Texture(string name) => new Texture2D(1, 1) { name = name };
         public static UnityEngine.Material Material(string name) => new UnityEngine.Material((Shader)null) { name = name };
         public static RuntimeAnimatorController Controller(string name) => new RuntimeAnimatorController { name = name };
-        public static AnimatorOverrideController OverrideController(string name, RuntimeAnimatorController baseController = null) =>
+        public static AnimatorOverrideController OverrideController(string name, RuntimeAnimatorController baseController) =>
             new AnimatorOverrideController { name = name, runtimeAnimatorController = baseController };
 
         // Clicks the first active, interactable Button (else Toggle) on an object of that name; false when there is none.
@@ -73,13 +72,7 @@ namespace StandIn
         public static IReadOnlyList<string> FiredTriggers(Animator animator) => animator.FiredTriggers.Select(Animator.NameOf).ToList();
         // Every Play and CrossFade, in order.
         public static IReadOnlyList<string> PlayedStates(Animator animator) => animator.Played.Select(Animator.NameOf).ToList();
-        public static string CurrentState(Animator animator, int layer = 0) =>
-            animator.States.TryGetValue(layer, out var hash) ? Animator.NameOf(hash) : null;
-        public static string HashName(int hash) => Animator.NameOf(hash);
 
         public static bool IsPlaying(VisualEffect effect) => effect.Playing;
-        public static IReadOnlyList<string> SentEvents(VisualEffect effect) => effect.Events;
-
-        public static int ActiveTweens => DOTween.Count;
     }
 }

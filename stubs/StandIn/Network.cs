@@ -1,9 +1,8 @@
 // Stand-in for remote Mirror clients (host side): extra players as in-process connections; drives SyncVar hooks each frame.
 // Host API (namespace StandIn):
-//   Network.AddRemotePlayer()      a new connection (ids 1, 2, ...): OnServerConnect, then (autoCreatePlayer) OnServerReady + OnServerAddPlayer
+//   Network.AddRemotePlayer()      a new connection (ids 1, 2, ...): OnServerConnect, then OnServerAddPlayer
 //   Network.RemoveRemotePlayer(c)  that player leaves: OnServerDisconnect (the default destroys its objects)
 using System;
-using System.Linq;
 using Mirror;
 
 namespace StandIn
@@ -25,9 +24,7 @@ namespace StandIn
             var conn = new NetworkConnectionToClient(NetworkServer.NextConnectionId());
             NetworkServer.connections[conn.connectionId] = conn;
             manager.OnServerConnect(conn);
-            if (!NetworkServer.connections.ContainsKey(conn.connectionId)) return conn;  // refused in OnServerConnect
-            manager.OnServerReady(conn);
-            if (manager.autoCreatePlayer) manager.AddPlayer(conn);
+            if (NetworkServer.connections.ContainsKey(conn.connectionId)) manager.AddPlayer(conn);  // else refused in OnServerConnect
             return conn;
         }
 
@@ -55,9 +52,7 @@ namespace StandIn
             NetworkServer.Clear();
             NetworkClient.Clear();
             NetworkManager.singleton = null;
-            NetworkManager.networkSceneName = "";
             NetworkManager.startPositions.Clear();
-            NetworkManager.startPositionIndex = 0;
         }
     }
 }

@@ -22,7 +22,7 @@ namespace StandIn
         sealed class Op
         {
             public AsyncOperation async;
-            public int index = -1;
+            public int index;
             public LoadSceneMode mode;
             public SceneData unload;
         }

@@ -10,7 +10,6 @@ namespace StandIn
         public sealed class Lobby
         {
             public ELobbyType Type;
-            public int MaxMembers;
         }
 
         public static ulong SteamId = 76561190000000001UL;
@@ -44,10 +43,10 @@ namespace StandIn
             };
         }
 
-        internal static ulong CreateLobby(ELobbyType type, int maxMembers)
+        internal static ulong CreateLobby(ELobbyType type)
         {
             var id = ++lastLobbyId;
-            lobbies[id] = new Lobby { Type = type, MaxMembers = maxMembers };
+            lobbies[id] = new Lobby { Type = type };
             return id;
         }
 

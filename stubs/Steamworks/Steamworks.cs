@@ -7,15 +7,9 @@ namespace Steamworks
     {
         public ulong m_SteamID;
         public CSteamID(ulong id) { m_SteamID = id; }
-        public override string ToString() => m_SteamID.ToString();
     }
 
-    public struct SteamAPICall_t
-    {
-        public ulong m_SteamAPICall;
-    }
-
-    public enum ELobbyType { k_ELobbyTypePrivate, k_ELobbyTypeFriendsOnly, k_ELobbyTypePublic, k_ELobbyTypeInvisible }
+    public enum ELobbyType { k_ELobbyTypeFriendsOnly }
 
     public enum EResult { k_EResultOK = 1 }
 
@@ -38,11 +32,10 @@ namespace Steamworks
     public static class SteamMatchmaking
     {
         // A new lobby, joined by the local user; LobbyCreated_t is dispatched on the next frame.
-        public static SteamAPICall_t CreateLobby(ELobbyType eLobbyType, int cMaxMembers)
+        public static void CreateLobby(ELobbyType eLobbyType, int cMaxMembers)
         {
-            var id = StandIn.Steam.CreateLobby(eLobbyType, cMaxMembers);
+            var id = StandIn.Steam.CreateLobby(eLobbyType);
             Callback<LobbyCreated_t>.Post(new LobbyCreated_t { m_eResult = EResult.k_EResultOK, m_ulSteamIDLobby = id });
-            return new SteamAPICall_t { m_SteamAPICall = id };
         }
 
         public static void LeaveLobby(CSteamID steamIDLobby) => StandIn.Steam.Leave(steamIDLobby.m_SteamID);

@@ -10,17 +10,10 @@ namespace TMPro
     public abstract class TMP_Text : Graphic
     {
         [SerializeField] private string _text = "";
-        public virtual string text { get => _text; set => _text = value; }
-        public float alpha
-        {
-            get => color.a;
-            set { var c = color; c.a = value; color = c; }
-        }
+        public string text { get => _text; set => _text = value; }
     }
 
     public class TextMeshProUGUI : TMP_Text { }
-
-    public class TextMeshPro : TMP_Text { }
 
     public class TMP_Dropdown : Selectable
     {
@@ -28,17 +21,16 @@ namespace TMPro
         public class OptionData
         {
             public string text;
-            public OptionData() { }
             public OptionData(string text) => this.text = text;
         }
 
-        [Serializable] public class DropdownEvent : UnityEvent<int> { }
+        public class DropdownEvent : UnityEvent<int> { }
 
         [SerializeField] private List<OptionData> _options = new List<OptionData>();
         [SerializeField] private int _value;
-        public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
+        public DropdownEvent onValueChanged { get; } = new DropdownEvent();
 
-        public List<OptionData> options { get => _options; set => _options = value; }
+        public List<OptionData> options => _options;
 
         public int value
         {

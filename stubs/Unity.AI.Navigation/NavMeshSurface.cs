@@ -12,13 +12,6 @@ namespace Unity.AI.Navigation
         public void AddData() => NavMesh.Add(navMeshData);
         public void RemoveData() => NavMesh.Remove(navMeshData);
 
-        public void BuildNavMesh()
-        {
-            if (navMeshData == null) navMeshData = new NavMeshData();
-            navMeshData.m_Built = true;
-            AddData();
-        }
-
         public AsyncOperation UpdateNavMesh(NavMeshData data)
         {
             data.m_Built = true;

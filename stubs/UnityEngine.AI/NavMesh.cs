@@ -1,10 +1,10 @@
 // Stand-in for UnityEngine.AI.NavMesh, NavMeshData, NavMeshHit, NavMeshPath (Unity engine): no geometry; any
-// point is on the navmesh once some added data has been built, and paths are straight lines.
+// point is on the navmesh once some added data has been built.
 using System.Collections.Generic;
 
 namespace UnityEngine.AI
 {
-    public enum NavMeshPathStatus { PathComplete = 0, PathPartial = 1, PathInvalid = 2 }
+    public enum NavMeshPathStatus { PathComplete = 0, PathInvalid = 2 }
 
     public class NavMeshData : Object
     {
@@ -14,17 +14,12 @@ namespace UnityEngine.AI
     public struct NavMeshHit
     {
         public Vector3 position { get; set; }
-        public Vector3 normal { get; set; }
-        public float distance { get; set; }
         public bool hit { get; set; }
     }
 
     public class NavMeshPath
     {
-        internal Vector3[] m_Corners = new Vector3[0];
-        public Vector3[] corners => (Vector3[])m_Corners.Clone();
         public NavMeshPathStatus status { get; internal set; } = NavMeshPathStatus.PathInvalid;
-        public void ClearCorners() { m_Corners = new Vector3[0]; status = NavMeshPathStatus.PathInvalid; }
     }
 
     public static class NavMesh
@@ -41,16 +36,8 @@ namespace UnityEngine.AI
 
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
         {
-            hit = HasData ? new NavMeshHit { position = sourcePosition, normal = Vector3.up, hit = true } : default;
+            hit = HasData ? new NavMeshHit { position = sourcePosition, hit = true } : default;
             return hit.hit;
-        }
-
-        internal static bool CalculatePath(Vector3 source, Vector3 target, NavMeshPath path)
-        {
-            if (!HasData) { path.ClearCorners(); return false; }
-            path.m_Corners = new[] { source, target };
-            path.status = NavMeshPathStatus.PathComplete;
-            return true;
         }
     }
 }

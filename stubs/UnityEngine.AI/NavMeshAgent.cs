@@ -9,13 +9,11 @@ namespace UnityEngine.AI
         [field: SerializeField] public float speed { get; set; } = 3.5f;
         [field: SerializeField] public float angularSpeed { get; set; } = 120f;
         [field: SerializeField] public float stoppingDistance { get; set; }
-        [field: SerializeField] public bool updateRotation { get; set; } = true;
 
         public bool isStopped { get; set; }
         public bool hasPath { get; private set; }
         public bool pathPending => false;
         public Vector3 destination { get; private set; }
-        public Vector3 velocity { get; private set; }
         public bool isOnNavMesh => isActiveAndEnabled && NavMesh.HasData;
         public float remainingDistance => hasPath ? Vector3.Distance(transform.position, destination) : 0f;
 
@@ -29,19 +27,11 @@ namespace UnityEngine.AI
 
         public bool CalculatePath(Vector3 targetPosition, NavMeshPath path)
         {
-            if (isOnNavMesh) return NavMesh.CalculatePath(transform.position, targetPosition, path);
-            path.ClearCorners();
-            return false;
-        }
-
-        public void ResetPath() { hasPath = false; velocity = Vector3.zero; }
-
-        public bool Warp(Vector3 newPosition)
-        {
-            ResetPath();
-            transform.position = newPosition;
+            path.status = isOnNavMesh ? NavMeshPathStatus.PathComplete : NavMeshPathStatus.PathInvalid;
             return isOnNavMesh;
         }
+
+        public void ResetPath() => hasPath = false;
 
         static void MoveAll()
         {
@@ -52,16 +42,14 @@ namespace UnityEngine.AI
 
         void Move(float dt)
         {
-            velocity = Vector3.zero;
             if (!hasPath || isStopped || dt <= 0f || !NavMesh.HasData) return;
             Vector3 from = transform.position, to = destination - from;
             float left = to.magnitude - stoppingDistance;
             if (left <= 0f) return;
             Vector3 step = to / to.magnitude * Mathf.Min(speed * dt, left);
             transform.position = from + step;
-            velocity = step / dt;
             var flat = new Vector3(step.x, 0f, step.z);
-            if (updateRotation && flat.sqrMagnitude > 1e-8f)
+            if (flat.sqrMagnitude > 1e-8f)
                 transform.rotation = Quaternion.RotateTowards(transform.rotation, Quaternion.LookRotation(flat), angularSpeed * dt);
         }
     }

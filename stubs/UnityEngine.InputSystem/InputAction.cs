@@ -6,7 +6,7 @@ namespace UnityEngine.InputSystem
 {
     public enum InputActionType { Value, Button }
 
-    internal enum InputActionPhase { Disabled, Waiting, Started, Performed, Canceled }
+    internal enum InputActionPhase { Disabled, Waiting, Started, Performed }
 
     public class InputAction
     {
@@ -18,11 +18,7 @@ namespace UnityEngine.InputSystem
             public bool IsComposite => Path == null;
         }
 
-        public struct CallbackContext
-        {
-            public InputAction action { get; internal set; }
-            public TValue ReadValue<TValue>() where TValue : struct => action.ReadValue<TValue>();
-        }
+        public struct CallbackContext { }
 
         public readonly struct CompositeSyntax
         {
@@ -157,6 +153,6 @@ namespace UnityEngine.InputSystem
             lastValue = default;
         }
 
-        void Raise(Action<CallbackContext> callback) => callback?.Invoke(new CallbackContext { action = this });
+        void Raise(Action<CallbackContext> callback) => callback?.Invoke(default);
     }
 }

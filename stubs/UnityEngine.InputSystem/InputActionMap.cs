@@ -7,9 +7,8 @@ namespace UnityEngine.InputSystem
     {
         readonly List<InputAction> actions = new List<InputAction>();
 
-        public InputActionMap(string name = null) { this.name = name; }
+        public InputActionMap(string name = null) { }
 
-        public string name { get; }
         public InputAction AddAction(string name, InputActionType type = default, string binding = null)
         {
             var action = new InputAction(name, type, binding);

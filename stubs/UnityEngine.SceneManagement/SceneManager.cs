@@ -1,35 +1,27 @@
 // Stand-in for UnityEngine.SceneManagement (Unity engine): Scene handles and SceneManager over the host's build list.
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using StandIn;
-using UnityEngine;
 
 namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode { Single, Additive }
 
-    public struct Scene : IEquatable<Scene>
+    public struct Scene
     {
         readonly int h;
         internal Scene(int handle) => h = handle;
         internal SceneData Data => Scenes.Find(h);
 
-        public int handle => h;
         public string name => Data?.name;
         public int buildIndex => Data?.buildIndex ?? -1;
         public bool isLoaded => Data?.loaded ?? false;
-        public int rootCount => Data?.Roots().Length ?? 0;
         public bool IsValid() => Data != null;
         public GameObject[] GetRootGameObjects() => Data?.Roots() ?? new GameObject[0];
-        public void GetRootGameObjects(List<GameObject> roots) { roots.Clear(); roots.AddRange(GetRootGameObjects()); }
         public PhysicsScene GetPhysicsScene() => default;
 
-        public bool Equals(Scene other) => h == other.h;
-        public override bool Equals(object obj) => obj is Scene s && Equals(s);
+        public override bool Equals(object obj) => obj is Scene s && h == s.h;
         public override int GetHashCode() => h;
-        public static bool operator ==(Scene a, Scene b) => a.h == b.h;
-        public static bool operator !=(Scene a, Scene b) => a.h != b.h;
     }
 
     public static class SceneManager
@@ -46,26 +38,18 @@ namespace UnityEngine.SceneManagement
         public static Scene GetSceneAt(int index) => new Scene(Scenes.Loaded[index].handle);
         public static Scene GetActiveScene() => Scenes.Active != null ? new Scene(Scenes.Active.handle) : default;
 
-        public static bool SetActiveScene(Scene scene)
+        public static Scene GetSceneByName(string name)
         {
-            var d = scene.Data;
-            if (d == null || !d.loaded || d == Scenes.Ddol) return false;
-            Scenes.SetActive(d);
-            return true;
+            var d = Scenes.Loaded.FirstOrDefault(s => s.name == name);
+            return d != null ? new Scene(d.handle) : default;
         }
 
-        public static Scene GetSceneByName(string name) => Wrap(Scenes.Loaded.FirstOrDefault(s => s.name == name));
-        public static Scene GetSceneByBuildIndex(int buildIndex) => Wrap(Scenes.Loaded.FirstOrDefault(s => s.buildIndex == buildIndex));
-        static Scene Wrap(SceneData d) => d != null ? new Scene(d.handle) : default;
-
-        public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Scenes.QueueLoad(Scenes.IndexOf(sceneName), sceneName, mode);
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) => Scenes.QueueLoad(sceneBuildIndex, "#" + sceneBuildIndex, mode);
+        public static void LoadScene(string sceneName) => Scenes.QueueLoad(Scenes.IndexOf(sceneName), sceneName, LoadSceneMode.Single);
+        public static void LoadScene(int sceneBuildIndex) => Scenes.QueueLoad(sceneBuildIndex, "#" + sceneBuildIndex, LoadSceneMode.Single);
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Scenes.QueueLoad(Scenes.IndexOf(sceneName), sceneName, mode);
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) => Scenes.QueueLoad(sceneBuildIndex, "#" + sceneBuildIndex, mode);
 
         public static AsyncOperation UnloadSceneAsync(Scene scene) => Scenes.QueueUnload(scene.Data);
         public static AsyncOperation UnloadSceneAsync(string sceneName) => Scenes.QueueUnload(GetSceneByName(sceneName).Data);
-        public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex) => Scenes.QueueUnload(GetSceneByBuildIndex(sceneBuildIndex).Data);
 
         public static Scene CreateScene(string sceneName)
         {

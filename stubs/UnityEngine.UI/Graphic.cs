@@ -4,9 +4,7 @@ namespace UnityEngine.UI
     public abstract class Graphic : MonoBehaviour
     {
         [SerializeField] private Color _color = Color.white;
-        [SerializeField] private bool _raycastTarget = true;
         public virtual Color color { get => _color; set => _color = value; }
-        public bool raycastTarget { get => _raycastTarget; set => _raycastTarget = value; }
     }
 
     public class Image : Graphic

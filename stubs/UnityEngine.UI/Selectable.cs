@@ -6,17 +6,7 @@ namespace UnityEngine.UI
 {
     public class Selectable : MonoBehaviour
     {
-        [SerializeField] private bool _interactable = true;
-        public bool interactable { get => _interactable; set => _interactable = value; }
-
-        // Interactable, active and enabled, and no parent CanvasGroup blocks interaction.
-        public bool IsInteractable()
-        {
-            if (!_interactable || !isActiveAndEnabled) return false;
-            foreach (var g in GetComponentsInParent<CanvasGroup>())
-                if (g.enabled && (!g.interactable || !g.blocksRaycasts)) return false;
-            return true;
-        }
+        public bool IsInteractable() => isActiveAndEnabled;
     }
 
     public class Button : Selectable
@@ -49,13 +39,11 @@ namespace UnityEngine.UI
         [Serializable] public class SliderEvent : UnityEvent<float> { }
         [SerializeField] private float _minValue;
         [SerializeField] private float _maxValue = 1f;
-        [SerializeField] private bool _wholeNumbers;
         [SerializeField] private float _value;
         public SliderEvent onValueChanged { get; set; } = new SliderEvent();
 
         public float minValue { get => _minValue; set { _minValue = value; SetValueWithoutNotify(_value); } }
         public float maxValue { get => _maxValue; set { _maxValue = value; SetValueWithoutNotify(_value); } }
-        public bool wholeNumbers { get => _wholeNumbers; set { _wholeNumbers = value; SetValueWithoutNotify(_value); } }
 
         public float value
         {
@@ -68,10 +56,6 @@ namespace UnityEngine.UI
             }
         }
 
-        public void SetValueWithoutNotify(float input)
-        {
-            float v = Mathf.Clamp(input, _minValue, _maxValue);
-            _value = _wholeNumbers ? Mathf.Round(v) : v;
-        }
+        public void SetValueWithoutNotify(float input) => _value = Mathf.Clamp(input, _minValue, _maxValue);
     }
 }

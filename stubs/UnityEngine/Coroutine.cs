@@ -17,26 +17,10 @@ namespace UnityEngine
 
     public class AsyncOperation : YieldInstruction
     {
-        Action<AsyncOperation> completedHandlers;
-
         public bool isDone { get; private set; }
-        public float progress => isDone ? 1f : 0f;
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
 
-        public event Action<AsyncOperation> completed
-        {
-            add { if (isDone) value?.Invoke(this); else completedHandlers += value; }
-            remove => completedHandlers -= value;
-        }
-
-        internal void Complete()
-        {
-            isDone = true;
-            var h = completedHandlers;
-            completedHandlers = null;
-            h?.Invoke(this);
-        }
+        internal void Complete() => isDone = true;
     }
 
     public sealed class Coroutine : YieldInstruction
@@ -44,7 +28,6 @@ namespace UnityEngine
         internal static readonly List<Coroutine> Running = new List<Coroutine>();
 
         internal MonoBehaviour owner;
-        internal IEnumerator Root;
         readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         bool done;
         int waitFrame;
@@ -54,7 +37,7 @@ namespace UnityEngine
 
         internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
         {
-            var c = new Coroutine { owner = owner, Root = routine };
+            var c = new Coroutine { owner = owner };
             c.stack.Push(routine);
             Running.Add(c);
             c.Advance();

@@ -8,8 +8,6 @@ using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-
     public sealed class GameObject : Object
     {
         internal readonly List<Component> components = new List<Component>();
@@ -31,8 +29,6 @@ namespace UnityEngine
                 return true;
             }
         }
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name)
         {
@@ -87,8 +83,7 @@ namespace UnityEngine
                 return transform;
             }
             foreach (var req in type.GetCustomAttributes<RequireComponent>(true))
-                foreach (var t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (t != null && !t.IsAbstract && GetComponent(t) == null) AddComponent(t);
+                if (!req.m_Type0.IsAbstract && GetComponent(req.m_Type0) == null) AddComponent(req.m_Type0);
             var c = Engine.NewComponent(type, this);
             if (c is MonoBehaviour b && Engine.IsLive(this)) Engine.Wake(b);
             return c;
@@ -98,22 +93,12 @@ namespace UnityEngine
         public Component GetComponent(Type type) => components.FirstOrDefault(type.IsInstanceOfType);
         public bool TryGetComponent<T>(out T component) => (component = GetComponent<T>()) != null;
 
-        public bool TryGetComponent(Type type, out Component component) => (component = GetComponent(type)) != null;
-
         public T[] GetComponents<T>() => components.OfType<T>().ToArray();
-        public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(components.OfType<T>()); }
 
-        public T GetComponentInChildren<T>(bool includeInactive = false) => Tree(includeInactive).SelectMany(g => g.components.OfType<T>()).FirstOrDefault();
+        public T GetComponentInChildren<T>() => Tree(false).SelectMany(g => g.components.OfType<T>()).FirstOrDefault();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => Tree(includeInactive).SelectMany(g => g.components.OfType<T>()).ToArray();
 
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-        {
-            results.Clear();
-            results.AddRange(GetComponentsInChildren<T>(includeInactive));
-        }
-
-        public T GetComponentInParent<T>(bool includeInactive = false) => Ancestors(includeInactive).SelectMany(g => g.components.OfType<T>()).FirstOrDefault();
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => Ancestors(includeInactive).SelectMany(g => g.components.OfType<T>()).ToArray();
+        public T GetComponentInParent<T>() => Ancestors().SelectMany(g => g.components.OfType<T>()).FirstOrDefault();
 
         IEnumerable<GameObject> Tree(bool includeInactive)
         {
@@ -124,24 +109,17 @@ namespace UnityEngine
                     yield return g;
         }
 
-        IEnumerable<GameObject> Ancestors(bool includeInactive)
+        IEnumerable<GameObject> Ancestors()
         {
             for (var t = transform; t != null; t = t.parentT)
-                if (includeInactive || t.gameObject.activeInHierarchy) yield return t.gameObject;
+                if (t.gameObject.activeInHierarchy) yield return t.gameObject;
         }
 
-        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
-
-        // Calls the method by name on every MonoBehaviour of this object.
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
+        // Calls the method by name on every MonoBehaviour of this object that has it.
+        internal void SendMessage(string methodName, object value)
         {
-            bool received = false;
             foreach (var b in components.OfType<MonoBehaviour>().ToArray())
-                if (!b.destroyed && Engine.Has(b, methodName)) { received = true; Engine.Send(b, methodName, value); }
-            if (!received && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError($"SendMessage {methodName} has no receiver!");
+                if (!b.destroyed && Engine.Has(b, methodName)) Engine.Send(b, methodName, value);
         }
     }
 }

@@ -11,26 +11,22 @@ namespace UnityEngine
 {
     public static class JsonUtility
     {
-        public static string ToJson(object obj) => ToJson(obj, false);
-
-        public static string ToJson(object obj, bool prettyPrint)
+        public static string ToJson(object obj)
         {
             if (obj == null) return "";
             var sw = new StringWriter(CultureInfo.InvariantCulture);
-            var w = new JsonTextWriter(sw) { Formatting = prettyPrint ? Formatting.Indented : Formatting.None, Indentation = 4 };
+            var w = new JsonTextWriter(sw);
             Write(obj, obj.GetType()).WriteTo(w);
             w.Flush();
             return sw.ToString();
         }
 
-        public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
-
-        public static object FromJson(string json, Type type)
+        public static T FromJson<T>(string json)
         {
-            if (string.IsNullOrEmpty(json)) return type.IsValueType ? Activator.CreateInstance(type) : null;
-            if (typeof(Object).IsAssignableFrom(type))
-                throw new ArgumentException($"Cannot deserialize JSON to new instances of type '{type.Name}.'");
-            return ReadInto(JObject.Parse(json), Serialized.New(type));
+            if (string.IsNullOrEmpty(json)) return default;
+            if (typeof(Object).IsAssignableFrom(typeof(T)))
+                throw new ArgumentException($"Cannot deserialize JSON to new instances of type '{typeof(T).Name}.'");
+            return (T)ReadInto(JObject.Parse(json), Serialized.New(typeof(T)));
         }
 
         public static void FromJsonOverwrite(string json, object objectToOverwrite)

@@ -7,7 +7,7 @@ using StandIn;
 namespace UnityEngine
 {
     public enum FindObjectsInactive { Exclude, Include }
-    public enum FindObjectsSortMode { None, InstanceID }
+    public enum FindObjectsSortMode { None }
 
     public class Object
     {
@@ -29,20 +29,11 @@ namespace UnityEngine
         public override int GetHashCode() => id;
         public override string ToString() => $"{name} ({GetType().FullName})";
 
-        // ---- Instantiate ----
-        public static Object Instantiate(Object original) => Clone(original, null, false, null);
-        public static Object Instantiate(Object original, Transform parent) => Clone(original, parent, false, null);
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) => Clone(original, parent, instantiateInWorldSpace, null);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Clone(original, null, true, (position, rotation));
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => Clone(original, parent, true, (position, rotation));
-        public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, false, null);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent, false, null);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Clone(original, parent, worldPositionStays, null);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Clone(original, null, true, (position, rotation));
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
-            (T)Clone(original, parent, true, (position, rotation));
+        public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, null);
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent, null);
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Clone(original, null, (position, rotation));
 
-        static Object Clone(Object original, Transform parent, bool worldStays, (Vector3 p, Quaternion r)? pose)
+        static Object Clone(Object original, Transform parent, (Vector3 p, Quaternion r)? pose)
         {
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
             var srcGo = original as GameObject ?? (original as Component)?.gameObject;
@@ -61,7 +52,7 @@ namespace UnityEngine
             root.SetSceneTree(parent != null ? parent.gameObject.sceneData : Scenes.ForNew);
             Engine.Objects.AddRange(clones);
             if (pose != null) rt.SetPositionAndRotation(pose.Value.p, pose.Value.r);
-            else if (parent == null || worldStays) rt.SetPositionAndRotation(st.position, st.rotation);
+            else if (parent == null) rt.SetPositionAndRotation(st.position, st.rotation);
             else { rt.localPosition = st.localPosition; rt.localRotation = st.localRotation; }
             Engine.Refresh(root);
             return original is GameObject ? root : map[original];
@@ -103,14 +94,11 @@ namespace UnityEngine
             return copy;
         }
 
-        // ---- Destroy ----
-        public static void Destroy(Object obj, float t = 0f)
+        public static void Destroy(Object obj)
         {
             if (obj == null) return;
-            Engine.PendingDestroy.Add((obj, Time.now + t));
+            Engine.PendingDestroy.Add((obj, Time.now));
         }
-
-        public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -121,12 +109,9 @@ namespace UnityEngine
             go.SetSceneTree(Scenes.Ddol);
         }
 
-        // ---- Find ----
         public static T FindObjectOfType<T>() where T : Object => Found<T>(false).FirstOrDefault();
-        public static T FindObjectOfType<T>(bool includeInactive) where T : Object => Found<T>(includeInactive).FirstOrDefault();
         public static T[] FindObjectsOfType<T>() where T : Object => Found<T>(false).ToArray();
         public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object => Found<T>(includeInactive).ToArray();
-        public static T[] FindObjectsByType<T>(FindObjectsSortMode sortMode) where T : Object => Found<T>(false).ToArray();
         public static T[] FindObjectsByType<T>(FindObjectsInactive findObjectsInactive, FindObjectsSortMode sortMode) where T : Object =>
             Found<T>(findObjectsInactive == FindObjectsInactive.Include).ToArray();
 

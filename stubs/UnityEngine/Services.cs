@@ -10,18 +10,15 @@ namespace UnityEngine
     {
         internal static double now;
         public static float time => (float)now;
-        public static double timeAsDouble => now;
         public static float deltaTime { get; internal set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static int frameCount => Engine.Frame;
     }
 
-    public enum LogType { Error, Assert, Warning, Log, Exception }
+    public enum LogType { Error, Warning, Log, Exception }
 
     public static class Debug
     {
         public static void Log(object message) => Engine.Log(LogType.Log, "[Log] " + message);
-        public static void Log(object message, Object context) => Log(message);
         public static void LogWarning(object message) => Engine.Log(LogType.Warning, "[Warning] " + message);
         public static void LogWarning(object message, Object context) => LogWarning(message);
         public static void LogError(object message) => Engine.Log(LogType.Error, "[Error] " + message);
@@ -33,7 +30,6 @@ namespace UnityEngine
     public static class Application
     {
         public static event Action quitting;
-        public static bool isPlaying => true;
 
         // A clean engine is a fresh process: nothing stays subscribed to quitting.
         static Application() => Engine.Resetting += () => quitting = null;
@@ -49,11 +45,10 @@ namespace UnityEngine
             }
         }
 
-        public static void Quit() => Engine.Quit();
         internal static void RaiseQuitting() => quitting?.Invoke();
     }
 
-    public enum CursorLockMode { None, Locked, Confined }
+    public enum CursorLockMode { None, Locked }
 
     public static class Cursor
     {

@@ -1,6 +1,5 @@
 using Game.Infrastructure.Core.Input;
 using Game.Infrastructure.Core.Interactions;
-using Game.Infrastructure.Injection;
 using Mirror;
 using R3;
 using UnityEngine;

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Game.Infrastructure.Core.Input;
-using Game.Infrastructure.Injection;
 using Mirror;
-using UnityEngine;
 
 namespace Game.Infrastructure.Core.Player.Inventory
 {

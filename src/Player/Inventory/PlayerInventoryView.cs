@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Game.Infrastructure.Core.Input;
 using Game.Infrastructure.Core.Interactions.World;
-using Game.Infrastructure.Injection;
 using Mirror;
 using R3;
 using UnityEngine;

@@ -33,12 +33,7 @@ namespace Game.Infrastructure.Core.Player.Movement
 
         private void Awake()
         {
-            if (_characterController == null)
-                _characterController = GetComponent<CharacterController>();
-            if (_steamPlayer == null)
-                _steamPlayer = GetComponent<SteamPlayer>();
-
-            Context = new PlayerMovementContext(_characterController, transform, _cameraTransform != null ? _cameraTransform : transform)
+            Context = new PlayerMovementContext(_characterController, transform, _cameraTransform)
             {
                 WalkSpeed = _walkSpeed,
                 RunSpeed = _runSpeed,
@@ -61,8 +56,7 @@ namespace Game.Infrastructure.Core.Player.Movement
             _inputSystem.PlayerCrouchStarted += OnCrouchStarted;
             _inputSystem.PlayerCrouchFinished += OnCrouchFinished;
 
-            if (_steamPlayer != null)
-                _steamPlayer.SpectatingChanged += OnSpectatingChanged;
+            _steamPlayer.SpectatingChanged += OnSpectatingChanged;
         }
 
         private void Update()
@@ -113,12 +107,10 @@ namespace Game.Infrastructure.Core.Player.Movement
 
         private void OnDestroy()
         {
-            if (_steamPlayer != null)
-                _steamPlayer.SpectatingChanged -= OnSpectatingChanged;
-
             if (_inputSystem == null)
                 return;
 
+            _steamPlayer.SpectatingChanged -= OnSpectatingChanged;
             _inputSystem.PlayerJumpPerformed -= OnJump;
             _inputSystem.PlayerRunStarted -= OnRunStarted;
             _inputSystem.PlayerRunFinished -= OnRunFinished;

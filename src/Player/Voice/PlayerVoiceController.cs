@@ -19,9 +19,7 @@ namespace Game.Infrastructure.Core.Player.Voice
 
         private void Start()
         {
-            var settings = ServiceLocator.G.Get<ISettingsService>();
-            if (settings != null)
-                _volumeSubscription = settings.Audio.VoiceChatVolume.Subscribe(OnVolumeChanged);
+            _volumeSubscription = ServiceLocator.G.Get<ISettingsService>().Audio.VoiceChatVolume.Subscribe(OnVolumeChanged);
         }
 
         public void SetMouthCovered(bool covered)

@@ -28,15 +28,10 @@ namespace Game.Infrastructure.Core.Services.Audio
         private float _sfx = 1f;
         private float _ambientLevel;
         private Coroutine _ambientFade;
-        private bool _loaded;
 
         public void Load()
         {
             var settings = ServiceLocator.G.Get<ISettingsService>();
-            if (settings == null || _loaded)
-                return;
-
-            _loaded = true;
             settings.Audio.MasterVolume.Subscribe(v => { _master = v; ApplyVolumes(); }).AddTo(_subscriptions);
             settings.Audio.MusicVolume.Subscribe(v => { _music = v; ApplyVolumes(); }).AddTo(_subscriptions);
             settings.Audio.SfxVolume.Subscribe(v => { _sfx = v; ApplyVolumes(); }).AddTo(_subscriptions);
@@ -49,7 +44,7 @@ namespace Game.Infrastructure.Core.Services.Audio
 
             _musicSource.clip = clip;
             _musicSource.loop = loop;
-            _musicSource.volume = _master * _music;
+            ApplyVolumes();
             _musicSource.Play();
         }
 

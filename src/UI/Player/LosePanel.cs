@@ -21,7 +21,7 @@ namespace Game.Infrastructure.Core.UI.Player
         public void Show()
         {
             _panel.SetActive(true);
-            ServiceLocator.G.Get<IInputSystem>()?.SwitchToUI();
+            ServiceLocator.G.Get<IInputSystem>().SwitchToUI();
         }
 
         private void Leave()

@@ -23,10 +23,8 @@ namespace UnityEngine
         internal readonly HashSet<int> Triggers = new HashSet<int>();
         internal readonly List<int> FiredTriggers = new List<int>();
         internal readonly List<int> Played = new List<int>();
-        internal readonly Dictionary<int, int> States = new Dictionary<int, int>();
         readonly Dictionary<int, float> _weights = new Dictionary<int, float>();
 
-        public float speed { get; set; } = 1f;
         public RuntimeAnimatorController runtimeAnimatorController { get => _controller; set => _controller = value; }
 
         // CRC-32 of the UTF-8 name: the same name always gives the same hash.
@@ -45,7 +43,6 @@ namespace UnityEngine
 
         internal static string NameOf(int hash) => Names.TryGetValue(hash, out var n) ? n : hash.ToString();
 
-        public void SetFloat(string name, float value) => SetFloat(StringToHash(name), value);
         public void SetFloat(int id, float value) => Floats[id] = value;
         public void SetFloat(int id, float value, float dampTime, float deltaTime)
         {
@@ -55,15 +52,11 @@ namespace UnityEngine
         public float GetFloat(string name) => GetFloat(StringToHash(name));
         public float GetFloat(int id) => Floats.TryGetValue(id, out var v) ? v : 0f;
 
-        public void SetInteger(string name, int value) => SetInteger(StringToHash(name), value);
         public void SetInteger(int id, int value) => Ints[id] = value;
-        public int GetInteger(string name) => GetInteger(StringToHash(name));
-        public int GetInteger(int id) => Ints.TryGetValue(id, out var v) ? v : 0;
+        public int GetInteger(string name) => Ints.TryGetValue(StringToHash(name), out var v) ? v : 0;
 
-        public void SetBool(string name, bool value) => SetBool(StringToHash(name), value);
         public void SetBool(int id, bool value) => Bools[id] = value;
-        public bool GetBool(string name) => GetBool(StringToHash(name));
-        public bool GetBool(int id) => Bools.TryGetValue(id, out var v) && v;
+        public bool GetBool(string name) => Bools.TryGetValue(StringToHash(name), out var v) && v;
 
         public void SetTrigger(string name) => SetTrigger(StringToHash(name));
         public void SetTrigger(int id)
@@ -71,16 +64,11 @@ namespace UnityEngine
             Triggers.Add(id);
             FiredTriggers.Add(id);
         }
-        public void ResetTrigger(string name) => ResetTrigger(StringToHash(name));
         public void ResetTrigger(int id) => Triggers.Remove(id);
 
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) =>
             Play(StringToHash(stateName), layer, normalizedTime);
-        public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)
-        {
-            Played.Add(stateNameHash);
-            States[layer < 0 ? 0 : layer] = stateNameHash;
-        }
+        public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity) => Played.Add(stateNameHash);
         public void CrossFade(int stateHashName, float normalizedTransitionDuration, int layer = -1,
             float normalizedTimeOffset = float.NegativeInfinity) => Play(stateHashName, layer, normalizedTimeOffset);
 

@@ -28,49 +28,41 @@ namespace UnityEngine
 
         [SerializeField] private AudioClip _clip;
         [SerializeField] private float _volume = 1f;
-        [SerializeField] private float _pitch = 1f;
         [SerializeField] private bool _loop;
         [SerializeField] private float _spatialBlend;
-        [SerializeField] private bool _mute;
-        bool _playing, _paused;
+        bool _playing;
         float _time;
         readonly List<float> _oneShotsLeft = new List<float>();
 
         public AudioClip clip { get => _clip; set => _clip = value; }
         public float volume { get => _volume; set => _volume = Mathf.Clamp01(value); }
-        public float pitch { get => _pitch; set => _pitch = value; }
         public bool loop { get => _loop; set => _loop = value; }
         public float spatialBlend { get => _spatialBlend; set => _spatialBlend = Mathf.Clamp01(value); }
-        public bool mute { get => _mute; set => _mute = value; }
-        public float time { get => _time; set => _time = value; }
-        public bool isPlaying => (_playing && !_paused) || _oneShotsLeft.Count > 0;
+        public bool isPlaying => _playing || _oneShotsLeft.Count > 0;
 
         public void Play()
         {
             if (_clip == null || !isActiveAndEnabled) return;
             _playing = true;
-            _paused = false;
             _time = 0f;
             Plays.Add(new StandIn.AudioPlay(this, _clip, _volume, false));
             Track();
         }
 
-        public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
+        public void PlayOneShot(AudioClip clip)
         {
             if (clip == null || !isActiveAndEnabled) return;
             _oneShotsLeft.Add(clip.length);
-            Plays.Add(new StandIn.AudioPlay(this, clip, _volume * volumeScale, true));
+            Plays.Add(new StandIn.AudioPlay(this, clip, _volume, true));
             Track();
         }
 
         public void Stop()
         {
-            _playing = _paused = false;
+            _playing = false;
             _time = 0f;
             _oneShotsLeft.Clear();
         }
-
-        public void Pause() => _paused = _playing;
 
         // Clips are silent: the output is all zeros.
         public void GetOutputData(float[] samples, int channel) => Array.Clear(samples, 0, samples.Length);
@@ -86,8 +78,8 @@ namespace UnityEngine
             foreach (var s in Sounding.ToArray())
             {
                 if (s == null || !s.isActiveAndEnabled) s.Stop();
-                else s.Advance(dt * Mathf.Abs(s._pitch));
-                if (!s.isPlaying && !s._paused) Sounding.Remove(s);
+                else s.Advance(dt);
+                if (!s.isPlaying) Sounding.Remove(s);
             }
         }
 
@@ -95,7 +87,7 @@ namespace UnityEngine
         {
             for (int i = _oneShotsLeft.Count - 1; i >= 0; i--)
                 if ((_oneShotsLeft[i] -= dt) <= 0f) _oneShotsLeft.RemoveAt(i);
-            if (!_playing || _paused) return;
+            if (!_playing) return;
             _time += dt;
             float len = _clip != null ? _clip.length : 0f;
             if (_time < len) return;

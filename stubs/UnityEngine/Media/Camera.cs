@@ -4,10 +4,8 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         [SerializeField] private float _fieldOfView = 60f;
-        [SerializeField] private int _cullingMask = -1;
 
         public float fieldOfView { get => _fieldOfView; set => _fieldOfView = Mathf.Clamp(value, 0.00001f, 179f); }
-        public int cullingMask { get => _cullingMask; set => _cullingMask = value; }
 
         // The first enabled camera tagged MainCamera, else the first enabled camera.
         public static Camera main
@@ -26,11 +24,5 @@ namespace UnityEngine
         }
     }
 
-    public class Light : Behaviour
-    {
-        [SerializeField] private float _intensity = 1f;
-        [SerializeField] private Color _color = Color.white;
-        public float intensity { get => _intensity; set => _intensity = value; }
-        public Color color { get => _color; set => _color = value; }
-    }
+    public class Light : Behaviour { }
 }

@@ -5,11 +5,9 @@ namespace UnityEngine
 {
     public class Shader : Object
     {
-        static readonly PropertyBag Globals = new PropertyBag();
-
         public static int PropertyToID(string name) => Animator.StringToHash(name);
-        public static void SetGlobalVector(string name, Vector4 value) => Globals.Set(PropertyToID(name), value);
-        public static Vector4 GetGlobalVector(string name) => Globals.Get<Vector4>(PropertyToID(name));
+        // Nothing reads shader globals: nothing is drawn.
+        public static void SetGlobalVector(string name, Vector4 value) { }
     }
 
     // Values by property id, shared by Material and MaterialPropertyBlock.
@@ -28,7 +26,6 @@ namespace UnityEngine
     public class Material : Object
     {
         internal readonly PropertyBag Props = new PropertyBag();
-        static readonly int ColorId = Shader.PropertyToID("_Color");
 
         public Material(Shader shader) => this.shader = shader;
         public Material(Material source)
@@ -39,50 +36,28 @@ namespace UnityEngine
         }
 
         public Shader shader { get; set; }
-        public Color color { get => GetColor(ColorId); set => SetColor(ColorId, value); }
 
-        public void SetColor(string name, Color value) => SetColor(Shader.PropertyToID(name), value);
-        public void SetColor(int id, Color value) => Props.Set(id, value);
-        public Color GetColor(string name) => GetColor(Shader.PropertyToID(name));
-        public Color GetColor(int id) => Props.Get<Color>(id);
-        public void SetFloat(string name, float value) => SetFloat(Shader.PropertyToID(name), value);
+        public void SetColor(string name, Color value) => Props.Set(Shader.PropertyToID(name), value);
+        public Color GetColor(string name) => Props.Get<Color>(Shader.PropertyToID(name));
         public void SetFloat(int id, float value) => Props.Set(id, value);
-        public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));
-        public float GetFloat(int id) => Props.Get<float>(id);
-        public void SetTexture(string name, Texture value) => SetTexture(Shader.PropertyToID(name), value);
-        public void SetTexture(int id, Texture value) => Props.Set(id, value);
-        public Texture GetTexture(string name) => GetTexture(Shader.PropertyToID(name));
-        public Texture GetTexture(int id) => Props.Get<Texture>(id);
+        public void SetTexture(string name, Texture value) => Props.Set(Shader.PropertyToID(name), value);
+        public Texture GetTexture(string name) => Props.Get<Texture>(Shader.PropertyToID(name));
     }
 
     public class MaterialPropertyBlock
     {
         internal readonly PropertyBag Props = new PropertyBag();
 
-        public bool isEmpty => Props.Values.Count == 0;
-        public void Clear() => Props.Values.Clear();
         public void SetFloat(string name, float value) => SetFloat(Shader.PropertyToID(name), value);
         public void SetFloat(int id, float value) => Props.Set(id, value);
-        public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));
-        public float GetFloat(int id) => Props.Get<float>(id);
-        public void SetVector(string name, Vector4 value) => SetVector(Shader.PropertyToID(name), value);
         public void SetVector(int id, Vector4 value) => Props.Set(id, value);
-        public Vector4 GetVector(string name) => GetVector(Shader.PropertyToID(name));
-        public Vector4 GetVector(int id) => Props.Get<Vector4>(id);
-        public void SetColor(string name, Color value) => SetColor(Shader.PropertyToID(name), value);
-        public void SetColor(int id, Color value) => Props.Set(id, value);
-        public Color GetColor(string name) => GetColor(Shader.PropertyToID(name));
-        public Color GetColor(int id) => Props.Get<Color>(id);
     }
 
     public class Renderer : Component
     {
-        [SerializeField] private bool _enabled = true;
         [SerializeField] private Material[] _materials = new Material[0];
         readonly PropertyBag _block = new PropertyBag();
         bool _instanced;
-
-        public bool enabled { get => _enabled; set => _enabled = value; }
 
         public Material sharedMaterial
         {
@@ -104,12 +79,10 @@ namespace UnityEngine
                 Instance();
                 return _materials[0];
             }
-            set => sharedMaterial = value;
         }
         public Material[] materials
         {
             get { Instance(); return (Material[])_materials.Clone(); }
-            set { _materials = (Material[])value.Clone(); _instanced = true; }
         }
 
         // An object's mesh is taken as a unit cube at its transform.
@@ -141,13 +114,7 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
-        public Texture2D(int width, int height)
-        {
-            this.width = width;
-            this.height = height;
-        }
-        public int width { get; }
-        public int height { get; }
+        public Texture2D(int width, int height) { }
     }
 
     public class Sprite : Object

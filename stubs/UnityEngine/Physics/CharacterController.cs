@@ -11,26 +11,19 @@ namespace UnityEngine
         [field: SerializeField] public float height { get; set; } = 2f;
 
         public bool isGrounded { get; private set; }
-        public Vector3 velocity { get; private set; }
-        public CollisionFlags collisionFlags { get; private set; }
 
         internal override Vector3 LocalCenter => center;
         internal override Vector3 LocalSize => new Vector3(radius * 2f, Mathf.Max(height, radius * 2f), radius * 2f);
 
-        public CollisionFlags Move(Vector3 motion)
+        public void Move(Vector3 motion)
         {
-            if (!Live) return CollisionFlags.None;
-            var flags = CollisionFlags.None;
+            if (!Live) return;
+            bool below = false;
             var world = PhysicsSimulation.Snapshot();
             Func<PhysicsSimulation.Shape, bool> own = s => s.c == this || s.c.transform.IsChildOf(transform);
-            Vector3 moved = PhysicsSimulation.Sweep(world, bounds, motion, own, (axis, hit, n) =>
-                flags |= axis != 1 ? CollisionFlags.Sides : n.y > 0f ? CollisionFlags.Below : CollisionFlags.Above);
+            Vector3 moved = PhysicsSimulation.Sweep(world, bounds, motion, own, (axis, hit, n) => below |= axis == 1 && n.y > 0f);
             transform.position += moved;
-            float dt = Time.deltaTime;
-            velocity = dt > 0f ? moved / dt : Vector3.zero;
-            collisionFlags = flags;
-            isGrounded = (flags & CollisionFlags.Below) != 0 || PhysicsSimulation.Sweep(world, bounds, new Vector3(0f, -0.02f, 0f), own, null).y > -0.02f;
-            return flags;
+            isGrounded = below || PhysicsSimulation.Sweep(world, bounds, new Vector3(0f, -0.02f, 0f), own, null).y > -0.02f;
         }
     }
 }

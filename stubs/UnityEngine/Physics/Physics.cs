@@ -15,9 +15,8 @@ namespace UnityEngine
 
         public static void SyncTransforms() { }
 
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity,
-            int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
-            Raycast(origin, direction, out _, maxDistance, layerMask, queryTriggerInteraction);
+        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) =>
+            Raycast(origin, direction, out _, maxDistance, layerMask);
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity,
             int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
@@ -40,11 +39,8 @@ namespace UnityEngine
             int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
             // the rotated box is tested as the axis-aligned box around it
-            var box = new Bounds(center, Vector3.zero);
             if (orientation.w == 0f && orientation.x == 0f && orientation.y == 0f && orientation.z == 0f) orientation = Quaternion.identity;
-            for (int i = 0; i < 8; i++)
-                box.Encapsulate(center + orientation * new Vector3((i & 1) != 0 ? halfExtents.x : -halfExtents.x,
-                    (i & 2) != 0 ? halfExtents.y : -halfExtents.y, (i & 4) != 0 ? halfExtents.z : -halfExtents.z));
+            var box = PhysicsSimulation.BoxAround(Vector3.zero, halfExtents, v => center + orientation * v);
             var result = new List<Collider>();
             foreach (var c in Query(layerMask, queryTriggerInteraction))
                 if (c.bounds.Intersects(box)) result.Add(c);

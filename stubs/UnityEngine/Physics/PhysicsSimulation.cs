@@ -39,6 +39,15 @@ namespace UnityEngine
         internal static List<Shape> Snapshot() =>
             new List<Shape>(Array.ConvertAll(Colliders(), c => new Shape { c = c, b = c.bounds, rb = c.attachedRigidbody }));
 
+        // The axis-aligned box around a box of half-size half at center, its corners mapped by toWorld.
+        internal static Bounds BoxAround(Vector3 center, Vector3 half, Func<Vector3, Vector3> toWorld)
+        {
+            var b = new Bounds(toWorld(center), Vector3.zero);
+            for (int i = 0; i < 8; i++)
+                b.Encapsulate(toWorld(center + new Vector3((i & 1) != 0 ? half.x : -half.x, (i & 2) != 0 ? half.y : -half.y, (i & 4) != 0 ? half.z : -half.z)));
+            return b;
+        }
+
         static float Min(Bounds b, int i) => b.center[i] - b.extents[i];
         static float Max(Bounds b, int i) => b.center[i] + b.extents[i];
 
@@ -93,8 +102,7 @@ namespace UnityEngine
 
         static void Integrate(Rigidbody body, List<Shape> world, float dt)
         {
-            Vector3 v = body.linearVelocity + body.m_Force * dt, w = body.angularVelocity + body.m_Torque * dt;
-            body.m_Force = body.m_Torque = Vector3.zero;
+            Vector3 v = body.linearVelocity, w = body.angularVelocity;
             if (body.useGravity) v += Physics.gravity * dt;
             v *= 1f / (1f + body.linearDamping * dt);
             w *= 1f / (1f + body.angularDamping * dt);
@@ -201,9 +209,9 @@ namespace UnityEngine
             if (to == null) return;
             var go = to.gameObject;
             if (go == null || !go.activeInHierarchy) return;
-            go.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
+            go.SendMessage(message, arg);
             var body = to.attachedRigidbody;
-            if (body != null && body.gameObject != go) body.gameObject.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
+            if (body != null && body.gameObject != go) body.gameObject.SendMessage(message, arg);
         }
     }
 }

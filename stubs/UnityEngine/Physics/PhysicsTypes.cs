@@ -1,13 +1,11 @@
 // Stand-in for UnityEngine physics enums and hit records (Unity engine): QueryTriggerInteraction, ForceMode,
-// RigidbodyInterpolation, CollisionFlags, RaycastHit, ContactPoint, Collision; plain data.
-using System;
+// RigidbodyInterpolation, RaycastHit, ContactPoint, Collision; plain data.
 
 namespace UnityEngine
 {
     public enum QueryTriggerInteraction { UseGlobal = 0, Ignore = 1, Collide = 2 }
-    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
-    public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
-    [Flags] public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
+    public enum ForceMode { Impulse = 1 }
+    public enum RigidbodyInterpolation { None }
 
     public struct RaycastHit
     {
@@ -15,8 +13,6 @@ namespace UnityEngine
         public Vector3 normal { get; set; }
         public float distance { get; set; }
         public Collider collider { get; internal set; }
-        public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
-        public Transform transform => rigidbody != null ? rigidbody.transform : collider != null ? collider.transform : null;
     }
 
     public struct ContactPoint

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Rigidbody (Unity engine): velocity, gravity, damping, forces; moved by the physics step.
+// Stand-in for UnityEngine.Rigidbody (Unity engine): velocity, gravity, damping, impulses; moved by the physics step.
 namespace UnityEngine
 {
     public class Rigidbody : Component
@@ -8,7 +8,6 @@ namespace UnityEngine
         Vector3 _velocity, _angularVelocity;
         [SerializeField] bool _useGravity = true;
         [SerializeField] bool _isKinematic;
-        internal Vector3 m_Force, m_Torque;
         internal bool m_Sleeping;
 
         [field: SerializeField] public float mass { get; set; } = 1f;
@@ -24,24 +23,19 @@ namespace UnityEngine
 
         public bool IsSleeping() => m_Sleeping;
         public void WakeUp() => m_Sleeping = false;
-        public void Sleep() { m_Sleeping = true; _velocity = _angularVelocity = Vector3.zero; }
 
-        // Force and Acceleration act over the next step; Impulse and VelocityChange at once.
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
+        // Every caller gives an impulse: it changes the velocity at once.
+        public void AddForce(Vector3 force, ForceMode mode)
         {
             if (_isKinematic) return;
-            if (mode == ForceMode.Force) m_Force += force / mass;
-            else if (mode == ForceMode.Acceleration) m_Force += force;
-            else _velocity += mode == ForceMode.Impulse ? force / mass : force;
+            _velocity += force / mass;
             WakeUp();
         }
 
-        public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
+        public void AddTorque(Vector3 torque, ForceMode mode)
         {
             if (_isKinematic) return;
-            if (mode == ForceMode.Force) m_Torque += torque / mass;
-            else if (mode == ForceMode.Acceleration) m_Torque += torque;
-            else _angularVelocity += mode == ForceMode.Impulse ? torque / mass : torque;
+            _angularVelocity += torque / mass;
             WakeUp();
         }
 

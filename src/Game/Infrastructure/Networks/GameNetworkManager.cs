@@ -47,7 +47,6 @@ namespace Game.Infrastructure.Networks
 
         public bool GameStarted { get; private set; }
 
-        private bool _stopping;
         private bool _runLost;
 
         public async UniTask StartGame()
@@ -110,9 +109,7 @@ namespace Game.Infrastructure.Networks
         public override void OnStartServer()
         {
             base.OnStartServer();
-            _stopping = false;
             _runLost = false;
-            GameStarted = false;
         }
 
         public override void OnServerSceneChanged(string sceneName)
@@ -169,22 +166,6 @@ namespace Game.Infrastructure.Networks
 
         public override void OnStopHost()
         {
-            ServerStopping();
-            base.OnStopHost();
-        }
-
-        public override void OnStopServer()
-        {
-            ServerStopping();
-            GameStarted = false;
-            base.OnStopServer();
-        }
-
-        private void ServerStopping()
-        {
-            if (_stopping) return;
-            _stopping = true;
-
             Disconnected?.Invoke();
 
             foreach (var conn in NetworkServer.connections.Values.ToList())
@@ -192,6 +173,14 @@ namespace Game.Infrastructure.Networks
                 if (conn?.identity != null)
                     SavePlayer(conn.identity);
             }
+
+            base.OnStopHost();
+        }
+
+        public override void OnStopServer()
+        {
+            GameStarted = false;
+            base.OnStopServer();
         }
 
         private void SavePlayer(NetworkIdentity identity)
@@ -211,7 +200,7 @@ namespace Game.Infrastructure.Networks
 
         private void OnPlayItemSfx(PlayItemSfxMessage message)
         {
-            var itemData = _itemsDatabase != null ? _itemsDatabase.Items.FirstOrDefault(i => i != null && i.Id == message.ItemId) : null;
+            var itemData = _itemsDatabase.Items.FirstOrDefault(i => i.Id == message.ItemId);
             if (itemData == null || itemData.AudioConfig == null)
             {
                 this.LogWarning($"No audio config for item {message.ItemId}");
@@ -220,7 +209,7 @@ namespace Game.Infrastructure.Networks
 
             var clip = itemData.AudioConfig.GetClip(message.SoundHash);
             if (clip != null)
-                ServiceLocator.G.Get<IAudioService>()?.PlaySfx(clip, message.Position, message.Volume);
+                ServiceLocator.G.Get<IAudioService>().PlaySfx(clip, message.Position, message.Volume);
         }
 
         private void OnConnectionRejected(GameConnectionRejectMessage message)

@@ -2,7 +2,6 @@ using Game.Infrastructure.Injection.ServiceLocator;
 using Game.Infrastructure.Utils;
 using Mirror;
 using Steamworks;
-using UnityEngine.SceneManagement;
 
 namespace Game.Infrastructure.Steamworks
 {
@@ -12,7 +11,6 @@ namespace Game.Infrastructure.Steamworks
     /// </summary>
     public class SteamLobby : ILobby, IService
     {
-        private const string MainMenuScene = "MainMenu";
         private const int MaxMembers = 4;
 
         private readonly Callback<LobbyCreated_t> _lobbyCreated;
@@ -41,20 +39,11 @@ namespace Game.Infrastructure.Steamworks
                 _lobbyId = default;
             }
 
-            var manager = NetworkManager.singleton;
-            if (manager != null)
-            {
-                if (NetworkServer.active)
-                    manager.StopHost();
-                else if (NetworkClient.active)
-                    manager.StopClient();
-
-                // Mirror goes back to its offline scene by itself when one is set.
-                if (!string.IsNullOrEmpty(manager.offlineScene))
-                    return;
-            }
-
-            SceneManager.LoadScene(MainMenuScene);
+            // Mirror goes back to its offline scene, the main menu, by itself.
+            if (NetworkServer.active)
+                NetworkManager.singleton.StopHost();
+            else if (NetworkClient.active)
+                NetworkManager.singleton.StopClient();
         }
 
         private void OnLobbyCreated(LobbyCreated_t callback)

@@ -17,7 +17,6 @@ namespace Game.Infrastructure.Core.Player.Movement.States
             if (!context.HasGravity)
                 return context.ZeroGravityState;
 
-            // Landed once falling again on the ground.
             if (context.CharacterController.isGrounded && context.Velocity.y <= 0f)
                 return ChooseGroundState(context);
 

@@ -23,14 +23,14 @@ namespace Game.Infrastructure.Core.Player.Movement.States
         public Transform Body { get; }
         public Transform CameraTransform { get; }
 
-        public float WalkSpeed = 3f;
-        public float RunSpeed = 6f;
-        public float CrouchSpeed = 1.5f;
-        public float JumpSpeed = 5f;
-        public float Gravity = 9.81f;
+        public float WalkSpeed;
+        public float RunSpeed;
+        public float CrouchSpeed;
+        public float JumpSpeed;
+        public float Gravity;
         public float GroundStickSpeed = 2f;
-        public float ZeroGravityAcceleration = 4f;
-        public float ZeroGravityDrag = 0.5f;
+        public float ZeroGravityAcceleration;
+        public float ZeroGravityDrag;
 
         /// <summary>
         /// The speed the current state moves at.
@@ -63,7 +63,7 @@ namespace Game.Infrastructure.Core.Player.Movement.States
         /// </summary>
         public Vector3 GetHorizontalMoveDirection()
         {
-            var input = InputSystem != null ? InputSystem.MoveDirection : Vector2.zero;
+            var input = InputSystem.MoveDirection;
             var forward = Vector3.ProjectOnPlane(Body.forward, Vector3.up).normalized;
             var right = Vector3.ProjectOnPlane(Body.right, Vector3.up).normalized;
             return Vector3.ClampMagnitude(forward * input.y + right * input.x, 1f);

@@ -5,10 +5,6 @@ namespace Game.Infrastructure.Core.Player.Movement.States
     /// </summary>
     public class WheelState : PlayerMovementState
     {
-        public override PlayerMovementState Tick(PlayerMovementContext context, float deltaTime)
-        {
-            context.Velocity = UnityEngine.Vector3.zero;
-            return this;
-        }
+        public override PlayerMovementState Tick(PlayerMovementContext context, float deltaTime) => this;
     }
 }
