@@ -208,6 +208,9 @@ namespace Game.Tests
             var slot = Player.GetComponent<PlayerInventory>().Slots[0];
             Assert.Equal(battery, slot.Id);
             Assert.Equal(state, slot.State);
+            // The inventory view shows the restored item's icon.
+            var icon = Object.FindObjectsOfType<UnityEngine.UI.Image>(true).First(i => i.name == "Icon" && i.transform.parent.name == "Slot1");
+            Assert.Same(Example.World.ItemsDatabase.Items.First(i => i.Id == battery).Icon, icon.sprite);
             NoErrors();
         }
 

@@ -310,6 +310,8 @@ namespace Game.Tests
             Run(1f);
             Assert.Equal((40, 1), (Money.Money.CurrentValue, Money.Tickets.CurrentValue));
             Assert.Equal(2, Quota.RemainingDays);
+            // The ship's quota monitor shows the restored quota and days.
+            Assert.Equal(("100$", "2"), (TextOf("QuotaText"), TextOf("DaysText")));
             Assert.True(G.Get<IUnlocksService>().IsUnlocked(World.PrinterUnlock.Id));
             Assert.False(Shown("PrinterTarpaulin"));
             // The scene's items were aboard: each comes back on its shelf (the shop shelf stands at x = -6, z = -8).

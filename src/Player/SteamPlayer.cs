@@ -46,8 +46,9 @@ namespace Game.Infrastructure.Core.Player
             SceneManager.sceneLoaded += OnSceneLoaded;
             SceneManager.sceneUnloaded += OnSceneUnloaded;
 
-            CmdSetSteamId(SteamUser.GetSteamID().m_SteamID.ToString());
+            // Raised first: the views bound here then see the slots the server restores from the save.
             LocalPlayerSpawned?.Invoke(this);
+            CmdSetSteamId(SteamUser.GetSteamID().m_SteamID.ToString());
         }
 
         [Command]

@@ -106,11 +106,23 @@ namespace Mirror
                 }
         }
 
+        static readonly List<Scene> loadedScenes = new List<Scene>();
+
         static void OnSceneLoaded(Scene scene, LoadSceneMode mode)
         {
-            if (!active) return;
-            SpawnSceneObjects(scene);
-            if (NetworkManager.singleton != null) NetworkManager.singleton.SceneLoaded(scene);
+            if (active) loadedScenes.Add(scene);
+        }
+
+        // Mirror's LateUpdate seeing a scene load done: spawn the scene's objects, then the manager's scene change.
+        internal static void FinishSceneLoads()
+        {
+            foreach (var scene in loadedScenes.ToArray())
+            {
+                loadedScenes.Remove(scene);
+                if (!active || !scene.isLoaded) continue;
+                SpawnSceneObjects(scene);
+                if (NetworkManager.singleton != null) NetworkManager.singleton.SceneLoaded(scene);
+            }
         }
 
         internal static void Shutdown()
@@ -126,6 +138,7 @@ namespace Mirror
         internal static void Clear()
         {
             SceneManager.sceneLoaded -= OnSceneLoaded;
+            loadedScenes.Clear();
             active = false;
             connections.Clear();
             spawned.Clear();

@@ -37,6 +37,7 @@ namespace StandIn
         // What a client receiving the frame's state updates would do: call the hooks of changed SyncVars.
         static void Sync()
         {
+            NetworkServer.FinishSceneLoads();
             if (!NetworkClient.active) return;
             foreach (var identity in NetworkServer.Spawned())
             {

@@ -110,6 +110,9 @@ namespace StandIn
             try { buildList[index].build?.Invoke(); }
             catch (Exception e) { Debug.LogException(e); }
             finally { Building = null; }
+            // As the build's scene post-process does: scene objects with a NetworkIdentity wait inactive for their spawn.
+            foreach (var root in s.Roots())
+                foreach (var identity in root.GetComponentsInChildren<Mirror.NetworkIdentity>(true)) identity.gameObject.SetActive(false);
             s.loaded = true;
             var behaviours = new List<MonoBehaviour>();
             foreach (var root in s.Roots()) Collect(root, behaviours);
