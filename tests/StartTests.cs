@@ -166,7 +166,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AConnectionToAStartedGameIsRejectedWithItsReasonShown()
+        public void AConnectionToAStartedGameIsRejectedWithItsReasonOnThatConnection()
         {
             HostGame();
             Manager.StartGame().Forget();
@@ -177,11 +177,10 @@ namespace Game.Tests
 
             Assert.False(NetworkServer.connections.ContainsKey(conn.connectionId));
             Assert.Null(conn.identity);
-            Assert.True(Find("MessagePanel").activeSelf);
-            Assert.Equal("The game has already started", Find("MessageText").GetComponent<TMP_Text>().text);
-
-            Assert.True(Media.Click("ApplyButton"));
+            Assert.Equal("The game has already started", ((GameConnectionRejectMessage)Network.Received(conn).Single()).Reason);
+            // The host is not the one rejected: it shows no panel.
             Assert.False(Find("MessagePanel").activeSelf);
+            Assert.DoesNotContain(Log, l => l.Contains("Connection rejected"));
         }
 
         [Fact]

@@ -1,4 +1,5 @@
-// Stand-in for Mirror.NetworkConnectionToClient (Mirror): in-process connections.
+// Stand-in for Mirror.NetworkConnectionToClient (Mirror): in-process connections. A message sent to the host's
+// own connection goes to the local client; one sent to a remote connection stays on it (StandIn.Network.Received).
 using System.Collections.Generic;
 
 namespace Mirror
@@ -10,10 +11,15 @@ namespace Mirror
         public NetworkIdentity identity { get; internal set; }
         public readonly HashSet<NetworkIdentity> owned = new HashSet<NetworkIdentity>();
 
+        internal readonly List<NetworkMessage> received = new List<NetworkMessage>();
+
         internal NetworkConnectionToClient(int connectionId) { this.connectionId = connectionId; }
 
-        // One process is the one client: whichever connection a message is sent to, the local client handles it.
-        public void Send<T>(T message) where T : struct, NetworkMessage => NetworkClient.Invoke(message);
+        public void Send<T>(T message) where T : struct, NetworkMessage
+        {
+            if (connectionId == 0) NetworkClient.Invoke(message);
+            else received.Add(message);
+        }
 
         public void Disconnect()
         {

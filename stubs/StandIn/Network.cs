@@ -2,7 +2,9 @@
 // Host API (namespace StandIn):
 //   Network.AddRemotePlayer()      a new connection (ids 1, 2, ...): OnServerConnect, then OnServerAddPlayer
 //   Network.RemoveRemotePlayer(c)  that player leaves: OnServerDisconnect (the default destroys its objects)
+//   Network.Received(c)            the messages sent to that connection, in order (they never reach the host's client)
 using System;
+using System.Collections.Generic;
 using Mirror;
 
 namespace StandIn
@@ -33,6 +35,8 @@ namespace StandIn
             if (conn.connectionId == 0 || !NetworkServer.connections.Remove(conn.connectionId)) return;
             if (NetworkManager.singleton != null) NetworkManager.singleton.OnServerDisconnect(conn);
         }
+
+        public static IReadOnlyList<NetworkMessage> Received(NetworkConnectionToClient conn) => conn.received;
 
         // What a client receiving the frame's state updates would do: call the hooks of changed SyncVars.
         static void Sync()
