@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using Example;
 using Game.Infrastructure.Core.Input;
+using Game.Infrastructure.Core.Items.RepairableItems.Ventilation;
 using Game.Infrastructure.Core.Lobby;
 using Game.Infrastructure.Core.Lobby.SkinCustomization;
 using Game.Infrastructure.Core.Player;
@@ -249,6 +250,21 @@ namespace Game.Tests
             NetworkServer.SendToAll(new PlayItemSfxMessage { ItemId = -5, SoundHash = 1 });
             Assert.Equal(plays, Media.AudioPlays.Count);
             Assert.Contains(Log, l => l.Contains("No audio config for item -5"));
+        }
+
+        [Fact]
+        public void AStationWithoutAVentRoomSpawnsNoVentilationNorScrewsThere()
+        {
+            HostGame();
+            World.RoomPrefabs.RemoveAll(r => r.name == "VentRoom");
+            Manager.StartGame().Forget();
+            Run(3f);
+
+            Assert.Contains(Log, l => l.Contains("Level ready"));
+            // The generator's unplaced ventilation stays destroyed: the ship's is the only one, its screws the only ones.
+            var vent = Object.FindObjectsOfType<Ventilation>(true).Single();
+            Assert.Equal("Game", vent.gameObject.scene.name);
+            Assert.Equal(vent.SpawnedScrews.OrderBy(s => s.netId), Object.FindObjectsOfType<VentilationScrew>(true).OrderBy(s => s.netId));
         }
     }
 }

@@ -14,7 +14,7 @@ namespace Mirror
         public bool isLocalPlayer => netId != 0 && NetworkClient.localPlayer == this;
         public NetworkConnectionToClient connectionToClient { get; internal set; }
 
-        internal bool sceneObject;
+        internal bool sceneObject;  // built with its scene (not serialized: a clone is no scene object)
         NetworkBehaviour[] behaviours = Array.Empty<NetworkBehaviour>();
 
         internal NetworkBehaviour[] NetworkBehaviours => behaviours;

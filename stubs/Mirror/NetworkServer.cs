@@ -1,4 +1,5 @@
 // Stand-in for Mirror.NetworkServer (Mirror): the host's server half in one process: spawning, connections, SendToAll.
+// Only what a scene was built with spawns as its scene objects; what the game instantiates spawns by its own Spawn.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -92,18 +93,16 @@ namespace Mirror
 
         internal static int NextConnectionId() => nextConnectionId++;
 
-        // Spawns the scene objects of every loaded scene (StartHost) or of one scene that finished loading.
+        // Spawns the scene objects (what the scene was built with, not what the game instantiated there)
+        // of every loaded scene (StartHost) or of one scene that finished loading.
         internal static void SpawnSceneObjects(Scene scene)
         {
-            var identities = scene.GetRootGameObjects().SelectMany(r => r.GetComponentsInChildren<NetworkIdentity>(true)).ToArray();
+            var identities = scene.GetRootGameObjects().SelectMany(r => r.GetComponentsInChildren<NetworkIdentity>(true))
+                .Where(i => i.sceneObject).ToArray();
             foreach (var identity in identities)  // as Mirror does for scene objects
                 if (!identity.gameObject.activeSelf) identity.gameObject.SetActive(true);
             foreach (var identity in identities)
-                if (identity != null && identity.netId == 0 && identity.gameObject.activeInHierarchy)
-                {
-                    identity.sceneObject = true;
-                    SpawnIdentity(identity, null);
-                }
+                if (identity != null && identity.netId == 0 && identity.gameObject.activeInHierarchy) SpawnIdentity(identity, null);
         }
 
         static readonly List<Scene> loadedScenes = new List<Scene>();

@@ -110,9 +110,14 @@ namespace StandIn
             try { buildList[index].build?.Invoke(); }
             catch (Exception e) { Debug.LogException(e); }
             finally { Building = null; }
-            // As the build's scene post-process does: scene objects with a NetworkIdentity wait inactive for their spawn.
+            // As the build's scene post-process does: what the scene was built with is marked a scene object
+            // and waits inactive for its spawn.
             foreach (var root in s.Roots())
-                foreach (var identity in root.GetComponentsInChildren<Mirror.NetworkIdentity>(true)) identity.gameObject.SetActive(false);
+                foreach (var identity in root.GetComponentsInChildren<Mirror.NetworkIdentity>(true))
+                {
+                    identity.sceneObject = true;
+                    identity.gameObject.SetActive(false);
+                }
             s.loaded = true;
             var behaviours = new List<MonoBehaviour>();
             foreach (var root in s.Roots()) Collect(root, behaviours);
