@@ -266,5 +266,23 @@ namespace Game.Tests
             Assert.Equal("Game", vent.gameObject.scene.name);
             Assert.Equal(vent.SpawnedScrews.OrderBy(s => s.netId), Object.FindObjectsOfType<VentilationScrew>(true).OrderBy(s => s.netId));
         }
+
+        [Fact]
+        public void QuittingFromTheGameWritesTheSavesThatLeaveDoes()
+        {
+            System.Collections.Generic.Dictionary<string, string> Saves(System.Action stop)
+            {
+                Engine.Reset();
+                if (Directory.Exists(DataPath)) Directory.Delete(DataPath, true);
+                HostGame();
+                G.Get<IMoneyService>().AddMoney(25);
+                stop();
+                return Directory.GetFiles(SavePath("")).ToDictionary(Path.GetFileName, File.ReadAllText);
+            }
+
+            var quit = Saves(Engine.Quit);
+            Assert.Equal(Saves(() => G.Get<ILobby>().LeaveLobby()), quit);
+            Assert.Contains(":25", quit["money_save.json"]);
+        }
     }
 }

@@ -1,4 +1,5 @@
-// Stand-in for Mirror.NetworkManager (Mirror): host mode in one process: start/stop, scene changes, player creation, callbacks.
+// Stand-in for Mirror.NetworkManager (Mirror): host mode in one process: start/stop, scene changes, player creation, callbacks;
+// as the application quits, a host stops its client and server (StopHost), so their stop callbacks save as on leaving.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -78,6 +79,8 @@ namespace Mirror
             finishStartHostPending = false;
             if (!string.IsNullOrWhiteSpace(offlineScene)) SceneManager.LoadScene(offlineScene);
         }
+
+        void OnApplicationQuit() => StopHost();
 
         // On the host this stops the local client only; the server keeps running.
         public void StopClient()

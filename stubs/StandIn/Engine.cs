@@ -2,7 +2,7 @@
 // Host API (namespace StandIn):
 //   Engine.Step(dt) / Run(seconds, dt)   one frame / frames until that much game time has passed
 //   Engine.Reset()                       destroy everything, forget scenes, build list and resources, time 0, raise Resetting
-//   Engine.Quit()                        raise Application.quitting
+//   Engine.Quit()                        OnApplicationQuit to the running behaviours, then raise Application.quitting
 //   Engine.Frame                         frames stepped since Reset
 //   Engine events FrameStarted, PhysicsStep, AfterUpdate, NetworkSync, Resetting; Logged(LogType, text)
 //   Scenes.Register(name, build)         build list (index = registration order); build creates the scene's objects
@@ -80,7 +80,11 @@ namespace StandIn
             for (int i = 0; i < n; i++) Step(deltaTime);
         }
 
-        public static void Quit() => Application.RaiseQuitting();
+        public static void Quit()
+        {
+            Call("OnApplicationQuit");
+            Application.RaiseQuitting();
+        }
 
         internal static void Log(LogType type, string text)
         {
