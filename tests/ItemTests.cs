@@ -431,5 +431,21 @@ namespace Game.Tests
             Assert.Equal(0f, Charge(battery));  // a dead battery: no discharge, no sparks
             Assert.Equal((discharges, sparks), (Discharges(), Sparks()));
         }
+
+        [Fact]
+        public void Thrown_ItemSlidesAlongTheFloorThenComesToRest()
+        {
+            HostGame();
+            Give(World.Screwdriver);
+            Input.MoveMouse(new Vector2(0f, 600f)); // a low throw along the ship's floor
+            Run(Frame);
+            var item = Throw();
+            var body = item.GetComponent<Rigidbody>();
+            Run(0.3f);
+            Assert.True(body.linearVelocity.z > 1f);
+            Run(2f);
+            Assert.Equal(Vector3.zero, body.linearVelocity);
+            Assert.InRange(item.transform.position.z, 2f, 8f);
+        }
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for the Unity physics engine's world (Unity engine internals): one world for every scene; the step
-// on StandIn.Engine.PhysicsStep moves rigidbodies, stops them at colliders, and sends collision and trigger messages.
+// on StandIn.Engine.PhysicsStep moves rigidbodies, stops them at colliders (a contact stops the axis it hit, and its
+// friction slows the sliding along it), and sends collision and trigger messages.
 using System;
 using System.Collections.Generic;
 
@@ -8,6 +9,7 @@ namespace UnityEngine
     internal static class PhysicsSimulation
     {
         const float Eps = 1e-4f, TouchSlop = 0.01f;
+        const float Friction = 0.6f; // Unity's default material: a body resting on a floor slows by 0.6 g
 
         // contact pairs: (body, other body or collider); trigger pairs: (trigger, other collider)
         static readonly List<(Object a, Object b)> Contacts = new List<(Object, Object)>();
@@ -117,6 +119,12 @@ namespace UnityEngine
                 motion = Sweep(world, box, motion, s => s.rb == body, (axis, c, n) => hits.Add((axis, c, n)));
                 Vector3 before = v;
                 foreach (var (axis, _, _) in hits) v[axis] = 0f;
+                // Friction: each contact takes up to Friction times the speed it stopped off the sliding speed.
+                foreach (var (axis, _, _) in hits)
+                {
+                    float slide = v.magnitude, cut = Friction * Mathf.Abs(before[axis]);
+                    v = slide > cut ? v * (1f - cut / slide) : Vector3.zero;
+                }
                 box.center += motion;
                 foreach (var (axis, other, n) in hits) OnContact(body, own, box, other, n, before);
             }
