@@ -209,5 +209,17 @@ namespace Game.Tests
             Run(1f);
             Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
         }
+
+        [Fact]
+        public void TheLightDirectionShaderGlobalFollowsTheSunsTurn()
+        {
+            HostGame();
+            var sun = Find("Directional Light").transform;
+            Assert.Equal((Vector4)(-sun.forward), Media.GlobalVector("_LightDirectionVec"));
+            sun.rotation = Quaternion.Euler(90f, 0f, 0f);
+            Run(Frame);
+            Assert.Equal((Vector4)(-sun.forward), Media.GlobalVector("_LightDirectionVec"));
+            Assert.True(Media.GlobalVector("_LightDirectionVec").y > 0.99f);
+        }
     }
 }

@@ -1,4 +1,5 @@
-// Host side of the media stand-ins: placeholder assets, clicking UI by object name, reading animator, audio and VFX state.
+// Host side of the media stand-ins: placeholder assets, clicking UI by object name, reading animator, audio, VFX and
+// global shader state.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -74,5 +75,8 @@ namespace StandIn
         public static IReadOnlyList<string> PlayedStates(Animator animator) => animator.Played.Select(Animator.NameOf).ToList();
 
         public static bool IsPlaying(VisualEffect effect) => effect.Playing;
+
+        // The global shader vector of that name (Shader.SetGlobalVector), zero when none was set.
+        public static Vector4 GlobalVector(string name) => Shader.Globals.Get<Vector4>(Shader.PropertyToID(name));
     }
 }

@@ -1,13 +1,17 @@
-// Stand-in for UnityEngine rendering types (Unity engine): Shader ids and globals, Material and MaterialPropertyBlock as property bags, Renderer, textures, sprites; nothing is drawn.
+// Stand-in for UnityEngine rendering types (Unity engine): Shader ids and globals (kept, as material values are), Material and MaterialPropertyBlock as property bags, Renderer, textures, sprites; nothing is drawn.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
     public class Shader : Object
     {
+        // Global shader values, kept for the host side to read (StandIn.Media.GlobalVector) until Engine.Reset.
+        internal static readonly PropertyBag Globals = new PropertyBag();
+
+        static Shader() => StandIn.Engine.Resetting += Globals.Values.Clear;
+
         public static int PropertyToID(string name) => Animator.StringToHash(name);
-        // Nothing reads shader globals: nothing is drawn.
-        public static void SetGlobalVector(string name, Vector4 value) { }
+        public static void SetGlobalVector(string name, Vector4 value) => Globals.Set(PropertyToID(name), value);
     }
 
     // Values by property id, shared by Material and MaterialPropertyBlock.
