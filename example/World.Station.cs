@@ -105,7 +105,9 @@ namespace Example
                     AllowedLocations = { SpawnLocationType.Floor, SpawnLocationType.Wall, SpawnLocationType.Ceiling } },
                 new EnemySpawnConfig { Prefab = JellyPrefab, Count = 1, AllowedLocations = { SpawnLocationType.Floor } },
             });
-            Assets.Set(bootstrapper, "_navMeshSurface", bootstrapper.gameObject.AddComponent<NavMeshSurface>());
+            var surface = bootstrapper.gameObject.AddComponent<NavMeshSurface>();
+            surface.layerMask = 1 << SurfaceLayer; // the navmesh on the rooms' floors, walls and ceilings
+            Assets.Set(bootstrapper, "_navMeshSurface", surface);
             Assets.Set(bootstrapper, "_enemySpawner", spawner);
         }
 

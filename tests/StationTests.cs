@@ -320,5 +320,26 @@ namespace Game.Tests
             below.transform.position += Vector3.up * 0.5f;
             Assert.True(below.Overlaps(1 << World.DungeonLayer));
         }
+
+        [Fact]
+        public void JellyWandersOnlyToPointsOnTheStationsFloorsAndArrivesEachTime()
+        {
+            Trip();
+            var jelly = Only(Object.FindObjectOfType<JellyEnemy>());
+            var destinations = new List<Vector3>();
+            for (int i = 0; i < 60 * 30; i++)
+            {
+                Engine.Step(Frame);
+                if (jelly.Agent.hasPath && !destinations.Contains(jelly.Agent.destination)) destinations.Add(jelly.Agent.destination);
+            }
+            // Each wander ends, then after an idle time the next begins; every destination lies on a room's floor.
+            Assert.True(destinations.Count >= 2, $"{destinations.Count} wanders");
+            Assert.All(destinations, d => Assert.Contains(Rooms(), r => BoundsOf(r).bounds.Contains(d) && Mathf.Abs(d.y - r.transform.position.y - 0.2f) < 1e-3f));
+            // Far below the station is no navmesh; a room's roof is, but it joins no floor.
+            Assert.False(NavMesh.SamplePosition(World.StationOrigin + Vector3.down * 50f, out _, 10f, NavMesh.AllAreas));
+            var path = new NavMeshPath();
+            jelly.Agent.CalculatePath(FirstRoom().transform.position + Vector3.up * World.RoomHeight, path);
+            Assert.NotEqual(NavMeshPathStatus.PathComplete, path.status);
+        }
     }
 }
