@@ -237,6 +237,7 @@ namespace Game.Tests
         public void ItemSoundMessagePlaysTheItemsClipAtItsPosition()
         {
             HostGame();
+            var mate = Network.AddRemotePlayer();
             var position = new Vector3(1, 2, 3);
             NetworkServer.SendToAll(new PlayItemSfxMessage
                 { ItemId = World.Tablet.Id, SoundHash = Animator.StringToHash("click"), Volume = 0.5f, Position = position });
@@ -245,6 +246,7 @@ namespace Game.Tests
             Assert.Same(World.Tablet.AudioConfig.GetClip(Animator.StringToHash("click")), play.Clip);
             Assert.Equal(position, play.Source.transform.position);
             Assert.Equal(0.5f * 0.5f * 0.5f, play.Volume, 3);
+            Assert.Equal(position, Assert.IsType<PlayItemSfxMessage>(Assert.Single(Network.Received(mate))).Position);
 
             int plays = Media.AudioPlays.Count;
             NetworkServer.SendToAll(new PlayItemSfxMessage { ItemId = -5, SoundHash = 1 });

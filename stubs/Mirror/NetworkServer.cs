@@ -1,4 +1,4 @@
-// Stand-in for Mirror.NetworkServer (Mirror): the host's server half in one process: spawning, connections, SendToAll.
+// Stand-in for Mirror.NetworkServer (Mirror): the host's server half in one process: spawning, connections, SendToAll (through each connection's Send).
 // Only what a scene was built with spawns as its scene objects; what the game instantiates spawns by its own Spawn.
 using System.Collections.Generic;
 using System.Linq;
@@ -23,7 +23,7 @@ namespace Mirror
         public static void SendToAll<T>(T message) where T : struct, NetworkMessage
         {
             if (!active) { Debug.LogWarning("Can not send using NetworkServer.SendToAll<T>(T msg) because NetworkServer is not active"); return; }
-            NetworkClient.Invoke(message);
+            foreach (var conn in connections.Values.ToList()) conn.Send(message);
         }
 
         public static void Spawn(GameObject obj, NetworkConnectionToClient ownerConnection = null)
