@@ -12,6 +12,7 @@ using Game.Infrastructure.Core.Player.Movement;
 using Game.Infrastructure.Core.Player.Voice;
 using Game.Infrastructure.Core.UI.Player;
 using MetaVoiceChat.Input.Mic;
+using MetaVoiceChat.Output;
 using Mirror;
 using StandIn;
 using UnityEngine;
@@ -144,6 +145,7 @@ namespace Example
             var pushToTalk = root.AddComponent<PlayerVoicePushToTalk>();
             Assets.Set(pushToTalk, "_micInput", mic);
             var inputFilter = root.AddComponent<PlayerVolumeInputFilter>();
+            Assets.Set(root.AddComponent<VcAudioOutput>(), "_audioSource", audio["Voice"]);
             var voice = root.AddComponent<PlayerVoiceController>();
             Assets.Set(voice, "_voiceSource", audio["Voice"]);
             Assets.Set(voice, "_coveredVolume", 0.3f);

@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Cysharp.Threading.Tasks;
 using Game.Infrastructure.Core.Interactions.World.Actions.Base;
 using Game.Infrastructure.Core.Enemy.CrawlerEnemy;
@@ -235,8 +234,11 @@ namespace Game.Tests
             settings.InputDevice.Value = 1;
             Assert.Equal("Headset", mic.SelectedDevice);
             settings.InputVolume.Value = 1.5f;
-            Assert.Equal(1.5f, typeof(PlayerVolumeInputFilter).GetField("_volume", BindingFlags.NonPublic | BindingFlags.Instance)
-                .GetValue(Player.GetComponent<PlayerVolumeInputFilter>()));
+            settings.PushToTalk.Value = false;
+            var frame = Enumerable.Range(0, 800).Select(i => i / 1000f).ToArray();
+            Media.FeedMicrophone("Headset", frame);
+            Run(Frame);
+            Assert.Equal(frame.Select(s => s * 1.5f), Media.LastVoiceFrame(Player.netIdentity));
 
             // A crawler leaping on the player (during a frame, as its attack does) covers the mouth
             // until a teammate removes it.
@@ -410,6 +412,25 @@ namespace Game.Tests
                 "{\"SteamId\":\"" + Steam.SteamId + "\",\"InventorySlots\":[{\"Id\":" + id + "}]}");
             Player.GetComponent<PlayerSaves>().Load();
             Assert.True(inventory.Slots[0].IsEmpty);
+        }
+
+        [Fact]
+        public void Voice_ARemotePlayersVoicePlaysOnItsVoiceSource_JawOpensWhileItSpeaks()
+        {
+            HostGame();
+            var other = Join(new Vector3(2f, 0f, 1f));
+            var voice = other.transform.Find("Voice").GetComponent<AudioSource>();
+            var jaw = other.transform.Find("Model/Jaw");
+            var speech = Enumerable.Range(0, 24000).Select(i => 0.5f * Mathf.Sin(i * 0.05f)).ToArray();
+            Media.FeedMicrophone(Media.DefaultMicrophone, speech, other.connectionToClient.connectionId);
+            Run(0.25f);
+            var output = new float[256];
+            voice.GetOutputData(output, 0);
+            // The last samples played, at the voice chat volume (0.5).
+            Assert.Equal(speech.Skip(12000 - 256).Take(256).Select(s => s * 0.5f), output);
+            Assert.InRange(jaw.localEulerAngles.x, 24f, 25f);
+            Run(0.75f);
+            Assert.InRange(jaw.localEulerAngles.x, 0f, 0.1f);
         }
     }
 }

@@ -1,4 +1,5 @@
-// Host side of the media stand-ins: placeholder assets, clicking UI by object name, reading animator, audio and VFX state.
+// Host side of the media stand-ins: placeholder assets, microphone samples, clicking UI by object name, reading animator,
+// audio, voice and VFX state.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -32,11 +33,36 @@ namespace StandIn
         // What Microphone.devices reports; back to the one default device on Engine.Reset.
         public static readonly List<string> MicrophoneDevices = new List<string> { DefaultMicrophone };
 
+        static readonly Dictionary<(int, string), Queue<float>> Microphones = new Dictionary<(int, string), Queue<float>>();
+        internal static readonly Dictionary<Mirror.NetworkIdentity, float[]> VoiceSent = new Dictionary<Mirror.NetworkIdentity, float[]>();
+
         static Media() => Engine.Resetting += () =>
         {
             MicrophoneDevices.Clear();
             MicrophoneDevices.Add(DefaultMicrophone);
+            Microphones.Clear();
+            VoiceSent.Clear();
         };
+
+        // Samples a microphone device records next, in order, on the machine of that connection: 0 is the host's own;
+        // a remote player's connection id makes that player speak.
+        public static void FeedMicrophone(string device, float[] samples, int connectionId = 0)
+        {
+            if (!Microphones.TryGetValue((connectionId, device), out var queue)) Microphones[(connectionId, device)] = queue = new Queue<float>();
+            foreach (float sample in samples) queue.Enqueue(sample);
+        }
+
+        // The device's next count samples (null is the default device); silence once its samples run out.
+        internal static float[] Record(int connectionId, string device, int count)
+        {
+            var frame = new float[count];
+            if (Microphones.TryGetValue((connectionId, device ?? DefaultMicrophone), out var queue))
+                for (int i = 0; i < count && queue.Count > 0; i++) frame[i] = queue.Dequeue();
+            return frame;
+        }
+
+        // The voice frame that player last sent (after its input filters), null before any.
+        public static float[] LastVoiceFrame(Mirror.NetworkIdentity player) => VoiceSent.TryGetValue(player, out var frame) ? frame : null;
 
         public static AudioClip Clip(string name, float length) => new AudioClip(name, length);
         public static UnityEngine.Sprite Sprite(string name) => new UnityEngine.Sprite { name = name };

@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.AudioClip, AudioSource and Microphone (Unity engine): silent clips, a play clock driven by the frame loop, a record of plays.
-using System;
+// Stand-in for UnityEngine.AudioClip, AudioSource and Microphone (Unity engine): clips silent unless made with samples, a play
+// clock driven by the frame loop, the output at the play position, a record of plays.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -7,10 +7,17 @@ namespace UnityEngine
     public class AudioClip : Object
     {
         [SerializeField] private float _length;
+        internal readonly float[] Samples;
+        internal readonly int Frequency;
         internal AudioClip(string name, float length)
         {
             this.name = name;
             _length = length;
+        }
+        internal AudioClip(string name, float[] samples, int frequency) : this(name, (float)samples.Length / frequency)
+        {
+            Samples = samples;
+            Frequency = frequency;
         }
         public float length => _length;
     }
@@ -64,8 +71,19 @@ namespace UnityEngine
             _oneShotsLeft.Clear();
         }
 
-        // Clips are silent: the output is all zeros.
-        public void GetOutputData(float[] samples, int channel) => Array.Clear(samples, 0, samples.Length);
+        // The last samples.Length samples of the clip up to the play position, at the source's volume; silence when the clip
+        // has no samples, before its start and when not playing. One channel.
+        public void GetOutputData(float[] samples, int channel)
+        {
+            var data = _playing ? _clip.Samples : null;
+            int end = data == null ? 0 : Mathf.RoundToInt(_time * _clip.Frequency);
+            for (int i = 0; i < samples.Length; i++)
+            {
+                int j = end - samples.Length + i;
+                if (_loop && data != null) j = (j % data.Length + data.Length) % data.Length;
+                samples[i] = data != null && j >= 0 && j < data.Length ? data[j] * _volume : 0f;
+            }
+        }
 
         void Track()
         {
