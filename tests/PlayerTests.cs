@@ -312,10 +312,15 @@ namespace Game.Tests
             Run(3f);
             var room = Object.FindObjectsOfType<SpaceStationRoom>().First();
             Assert.False(room.IsPowered.CurrentValue);
-            Assert.Contains(Physics.OverlapSphere(room.transform.TransformPoint(new Vector3(0f, 0.2f, 0f)), 0.1f), c => c.GetComponent<GravityZone>() != null);
-            Player.GetComponent<PlayerMovement>().TargetTeleport(room.transform.TransformPoint(new Vector3(0f, 0.2f, 0f)));
-            Run(0.2f);
+            var point = room.transform.TransformPoint(new Vector3(0f, 1f, 0f));
+            Assert.Contains(Physics.OverlapSphere(point, 0.1f), c => c.GetComponent<GravityZone>() != null);
+            Player.GetComponent<PlayerMovement>().TargetTeleport(point);
+            Run(Frame);
             Assert.IsType<ZeroGravityState>(Context.CurrentState);
+            // Stepped in from the ship's floor, the player floats at its height: the ground stick stays behind.
+            float y = Player.transform.position.y;
+            Run(0.5f);
+            Assert.Equal(y, Player.transform.position.y, 3);
         }
 
         [Fact]

@@ -8,6 +8,15 @@ namespace Game.Infrastructure.Core.Player.Movement.States
     /// </summary>
     public class ZeroGravityState : PlayerMovementState
     {
+        public override void Enter(PlayerMovementContext context)
+        {
+            // The player's speed carries over, but not the ground stick that held it to the floor.
+            var velocity = context.Velocity;
+            if (velocity.y == -context.GroundStickSpeed) velocity.y = 0f;
+            context.Velocity = velocity;
+            base.Enter(context);
+        }
+
         public override PlayerMovementState Tick(PlayerMovementContext context, float deltaTime)
         {
             var input = context.InputSystem.MoveDirection;
