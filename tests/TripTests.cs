@@ -104,6 +104,13 @@ namespace Game.Tests
             Assert.Equal("25", TextOf("OrderRevenueText"));
             Assert.False(Dead);
             Assert.Equal("Pull the lever", Lever.GetHint());
+
+            // The next arrival fades the warp out from its full amount (the effect at 4 times it) in a second.
+            Lever.Interact(Player);
+            Run(3.5f);
+            Assert.InRange(Find<VisualEffect>("Warp").GetFloat("WarpAmount"), 1.9f, 2.2f);
+            Run(0.6f);
+            Assert.False(Media.IsPlaying(Find<VisualEffect>("Warp")));
         }
 
         [Fact]

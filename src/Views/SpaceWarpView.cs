@@ -67,14 +67,13 @@ namespace Game.Infrastructure.Core.Views
             }
             else
             {
-                // This reads back the multiplied value, so with a multiplier above 1 the fade-out
-                // starts higher and takes longer.
-                var amount = _warpEffect.GetFloat(WarpAmountKey);
+                // The effect holds the multiplied value; the fade runs on the raw amount.
+                var amount = _warpEffect.GetFloat(WarpAmountKey) / _effectMultiplier;
                 
                 while (amount > 0f)
                 {
                     amount -= _rate * Time.deltaTime;
-                    _warpEffect.SetFloat(WarpAmountKey, amount);
+                    _warpEffect.SetFloat(WarpAmountKey, amount * _effectMultiplier);
                     _cylinderRenderers.ForEach(r => r.material.SetFloat(ActiveCylinderKey, amount));
                     yield return null;
                 }
