@@ -112,6 +112,17 @@ namespace Game.Tests
             Press("<Keyboard>/escape");
             Assert.False(panel.activeSelf);
             Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
+
+            // Back with the settings open closes and saves them too; hidden, they no longer answer.
+            Press("<Keyboard>/escape");
+            Media.Click("SettingsButton");
+            Press("<Keyboard>/escape");
+            Assert.False(Find("SettingsPanel").activeSelf || panel.activeSelf);
+            Assert.True(File.Exists(SettingsFile));
+            File.Delete(SettingsFile);
+            Press("<Keyboard>/escape");
+            Press("<Keyboard>/escape");
+            Assert.False(File.Exists(SettingsFile));
         }
 
         [Fact]

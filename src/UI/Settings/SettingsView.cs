@@ -1,4 +1,5 @@
 using System.Linq;
+using Game.Infrastructure.Core.Input;
 using Game.Infrastructure.Core.Services.Settings;
 using R3;
 using TMPro;
@@ -64,6 +65,9 @@ namespace Game.Infrastructure.Core.UI.Settings
 
         public void Show()
         {
+            // While shown, the UI back action closes the panel as the close button does.
+            if (!_panel.activeSelf)
+                ServiceLocator.G.Get<IInputSystem>().UIBackPerformed += Hide;
             _panel.SetActive(true);
 
             if (_settings != null)
@@ -72,6 +76,7 @@ namespace Game.Infrastructure.Core.UI.Settings
 
         private void Hide()
         {
+            ServiceLocator.G.Get<IInputSystem>().UIBackPerformed -= Hide;
             _panel.SetActive(false);
             _settings.Save();
         }
@@ -129,6 +134,9 @@ namespace Game.Infrastructure.Core.UI.Settings
         {
             if (_closeButton != null)
                 _closeButton.onClick.RemoveListener(Hide);
+            var inputSystem = ServiceLocator.G.Get<IInputSystem>();
+            if (inputSystem != null)
+                inputSystem.UIBackPerformed -= Hide;
         }
     }
 }
