@@ -51,8 +51,8 @@ namespace Game.Infrastructure.Core.Views
             if (_warpActive)
             {
                 _warpEffect.Play();
-                // Starts from the current effect value, so reversing mid-ramp continues smoothly.
-                var amount = _warpEffect.GetFloat(WarpAmountKey);
+                // Starts from the current raw amount, so reversing mid-ramp continues smoothly.
+                var amount = _warpEffect.GetFloat(WarpAmountKey) / _effectMultiplier;
                 
                 // Ends early if Stop is called; with _rate at 0 this loop never finishes.
                 while (amount < 1f && _warpActive)
