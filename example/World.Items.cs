@@ -165,7 +165,8 @@ namespace Example
             vis.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.3f, 0.3f);
             var itemVisuals = visuals(vis);
             root.AddComponent<NetworkIdentity>();
-            root.AddComponent<Rigidbody>();
+            // Without gravity until a gravity zone gives it: ItemGravityStateTrigger acts only on a change.
+            root.AddComponent<Rigidbody>().useGravity = false;
             var worldItem = root.AddComponent<WorldItem>();
             root.AddComponent<NetworkTransformUnreliable>();
             Assets.Set(worldItem, "ItemData", data);

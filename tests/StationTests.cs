@@ -124,17 +124,21 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void UnpoweredRoomFloatsPlayersUntilItsRepairableIsRepaired()
+        public void UnpoweredRoomFloatsPlayersAndItemsUntilItsRepairableIsRepaired()
         {
             Trip();
             var repairable = Object.FindObjectsOfType<HoleItem>().First(r => r.gameObject.scene.name == "GenerationTest");
             var room = RoomAt(repairable.transform.position);
             var zone = room.GetComponentInChildren<GravityZone>();
             var player = Host();
+            // The hole's tool and any junk, spawned half a metre up.
+            var items = Object.FindObjectsOfType<WorldItem>().Where(i => BoundsOf(room).bounds.Contains(i.transform.position)).ToList();
+            Assert.NotEmpty(items);
             Teleport(player, Center(room));
             Run(0.5f);
             Assert.False(zone.Enabled);
             Assert.IsType<ZeroGravityState>(player.GetComponent<PlayerMovement>().Context.CurrentState);
+            Assert.All(items, i => Assert.True(i.transform.position.y > room.transform.position.y + 0.45f, "floats"));
 
             repairable.Repair();
             Run(1f);
@@ -142,6 +146,7 @@ namespace Game.Tests
             Assert.True(zone.Enabled);
             Assert.IsNotType<ZeroGravityState>(player.GetComponent<PlayerMovement>().Context.CurrentState);
             Assert.True(player.transform.position.y < room.transform.position.y + 0.3f, "the player falls to the floor");
+            Assert.All(items, i => Assert.True(i.transform.position.y < room.transform.position.y + 0.4f, "falls"));
         }
 
         private static CrawlerEnemy SomeCrawler() => Object.FindObjectsOfType<CrawlerEnemy>().First();
