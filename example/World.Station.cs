@@ -75,7 +75,7 @@ namespace Example
                 new GuaranteedSpawnGroup
                 {
                     Prefab = HolePrefab.GetComponent<BaseRepairableItem>(), SpawnCount = 1,
-                    Anchors = new List<Transform> { Point(vents, "HoleSpot0", new Vector3(-3.8f, 1.5f, 2f)), Point(vents, "HoleSpot1", new Vector3(-3.8f, 1.5f, -2f)) },
+                    Anchors = new List<Transform> { WallPoint(vents, "HoleSpot0", new Vector3(-3.8f, 1.5f, 2f)), WallPoint(vents, "HoleSpot1", new Vector3(-3.8f, 1.5f, -2f)) },
                 },
             });
             EnemyAnchors(vents, (SpawnLocationType.Floor, new Vector3(0f, 0.2f, -2f)), (SpawnLocationType.Ceiling, new Vector3(0f, RoomHeight - 0.2f, 2f)));
@@ -240,8 +240,16 @@ namespace Example
         static void Repairs(SpaceStationRoom room, RepairableItemType type, params Vector3[] spots)
         {
             Assets.Set(room, "_repairableItemTypes", new List<RepairableItemType> { type });
-            Assets.Set(room, "_repairableAnchors", spots.Select((p, i) => Point(room, "RepairSpot" + i, p)).ToList());
+            Assets.Set(room, "_repairableAnchors", spots.Select((p, i) => WallPoint(room, "RepairSpot" + i, p)).ToList());
             Assets.Set(room, "_itemsAnchors", new List<Transform> { Point(room, "ToolSpot0", new Vector3(1f, 0.5f, 1f)), Point(room, "ToolSpot1", new Vector3(-1f, 0.5f, -1f)) });
+        }
+
+        // A point on a side (x) wall, facing into the room.
+        static Transform WallPoint(SpaceStationRoom room, string name, Vector3 localPosition)
+        {
+            var point = Point(room, name, localPosition);
+            point.localRotation = Quaternion.LookRotation(new Vector3(-localPosition.x, 0f, 0f));
+            return point;
         }
 
         static JunkSpawnGroup Junk(RoomLootTable loot, GameObject decoration, SpaceStationRoomAnchor closedDoor, float chance, params Transform[] spots) =>

@@ -325,5 +325,27 @@ namespace Game.Tests
             below.transform.position += Vector3.up * 0.5f;
             Assert.True(below.Overlaps(1 << World.DungeonLayer));
         }
+
+        [Fact]
+        public void StationRepairablesFaceIntoTheirRoomsAndTheVentilationsFourScrewsPowerItsRoom()
+        {
+            Trip();
+            foreach (var old in Object.FindObjectsOfType<BaseRepairableItem>()) NetworkServer.Destroy(old.gameObject);
+            Generate(1);
+            Run(0.1f);
+            foreach (var repairable in Object.FindObjectsOfType<BaseRepairableItem>().Where(r => r is HoleItem || r is VentItem))
+                Assert.True(Vector3.Dot(repairable.transform.forward, Center(RoomAt(repairable.transform.position)) - repairable.transform.position) > 0f);
+            var vent = Object.FindObjectOfType<VentItem>();
+            var room = RoomAt(vent.transform.position);
+            foreach (var screw in vent.SpawnedScrews)
+            {
+                // In sight from the middle of the room, not behind the wall.
+                var eye = new Vector3(Center(room).x, screw.transform.position.y, Center(room).z);
+                Assert.True(Physics.Raycast(eye, screw.transform.position - eye, out var hit) && hit.collider.gameObject == screw.gameObject);
+                screw.Repair();
+            }
+            Run(0.1f);
+            Assert.True(room.IsPowered.CurrentValue);
+        }
     }
 }
