@@ -220,7 +220,10 @@ namespace Example
             Assets.Set(visual, "_unlockableItem", ShredderUnlock);
             Assets.Set(visual, "_animator", new List<Animator> { Animated(fish, "ShredderFish") });
             Assets.Set(visual, "_fish", fish);
-            Assets.Set(visual, "_tarpaulin", Obj("ShredderTarpaulin", visual.transform));
+            // The tarpaulin covers the shredder's volume, so nothing reaches it while locked.
+            var tarpaulin = Obj("ShredderTarpaulin", visual.transform);
+            Box(tarpaulin, Vector3.zero, new Vector3(1.6f, 1.1f, 1.6f), false);
+            Assets.Set(visual, "_tarpaulin", tarpaulin);
             Assets.Set(visual, "_shredVfx", Obj("Vfx", visual.transform).AddComponent<VisualEffect>());
             Assets.Set(shredder, "_rewardPerItem", 15);
             Assets.Set(shredder, "_audio", audio);

@@ -198,12 +198,21 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ShredderPaysForAnItemOnceAndTakesTheChargeOfALivingPlayer()
+        public void LockedShredderTakesNothingBoughtOnePaysForAnItemOnceAndTakesTheChargeOfALivingPlayer()
         {
             HostGame();
             var fish = Find<Animator>("Fish");
-            // An item with two colliders enters the shredder's trigger twice in one step.
             var battery = Find<WorldItem>("Battery");
+            // Thrown at the locked shredder: the tarpaulin stops it.
+            battery.transform.position = World.ShredderPosition + new Vector3(0f, 0.7f, 2.5f);
+            battery.GetComponent<Rigidbody>().linearVelocity = new Vector3(0f, 0f, -5f);
+            Run(1f);
+            Assert.True(battery != null);
+            Assert.Equal(0, Money.Money.CurrentValue);
+            Press(ShopButtonType.Next);
+            Press(ShopButtonType.Buy);
+            Assert.False(Shown("ShredderTarpaulin"));
+            // An item with two colliders enters the shredder's trigger twice in one step.
             battery.gameObject.AddComponent<BoxCollider>();
             battery.transform.position = World.ShredderPosition;
             Run(0.5f);
