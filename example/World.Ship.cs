@@ -70,6 +70,8 @@ namespace Example
             var ship = NetObj("Ship");
             var shipComponent = ship.AddComponent<Ship>();
             var volume = Box(ship, new Vector3(0f, ShipSize.y / 2f - 0.5f, 0f), ShipSize, true);
+            // On the rooms' layer: the station's generator keeps its rooms out of the ship.
+            ship.layer = DungeonLayer;
             Box(Obj("Floor", ship.transform), new Vector3(0f, -0.5f, 0f), new Vector3(ShipSize.x, 1f, ShipSize.z), false);
             var gravity = Obj("GravityZone", ship.transform);
             Box(gravity, volume.center, ShipSize, true);

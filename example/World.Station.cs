@@ -26,7 +26,8 @@ namespace Example
         // line of sight), players (what the enemies look for).
         public const int DungeonLayer = 8, SurfaceLayer = 9, PlayerLayer = 3;
         public const float RoomHeight = 5f;
-        public static readonly Vector3 StationOrigin = new Vector3(0f, 0f, 40f);
+        // The first room's open -z side meets the ship's nose (z 9), its floor's top level with the ship's.
+        public static readonly Vector3 StationOrigin = new Vector3(0f, -0.2f, 14f);
 
         public static SpaceStationRoom StartRoomPrefab;
         public static readonly List<SpaceStationRoom> RoomPrefabs = new List<SpaceStationRoom>();
@@ -44,8 +45,9 @@ namespace Example
             Tools(VentilationPrefab, Screwdriver);
             BuildEnemyPrefabs();
 
-            // The first room: the ship docks at its closed -z side.
-            StartRoomPrefab = StationRoom("StartRoom", 10f, 10f, false, 0, 1, 3);
+            // The first room: the ship docks at its open -z side; the way on is the doorway ahead (+z).
+            StartRoomPrefab = StationRoom("StartRoom", 10f, 10f, false, 0);
+            StartRoomPrefab.transform.Find("Side2/Wall").gameObject.SetActive(false);
             EnemyAnchors(StartRoomPrefab, (SpawnLocationType.Floor, new Vector3(2f, 0.2f, 2f)), (SpawnLocationType.Ceiling, new Vector3(0f, RoomHeight - 0.2f, 0f)));
 
             var hallway = StationRoom("Hallway", 4f, 8f, true, 0, 2);

@@ -94,7 +94,7 @@ namespace Game.Tests
             foreach (var storage in rooms.Where(r => r.name.StartsWith("Storage")))
             {
                 bool crates = storage.transform.Find("Crates").gameObject.activeSelf;
-                Assert.Equal(crates ? 2 : 0, items.Count(i => i.transform.position.y > 0.4f && new[] { "CrateSpot0", "CrateSpot1" }
+                Assert.Equal(crates ? 2 : 0, items.Count(i => i.transform.position.y > storage.transform.position.y + 0.4f && new[] { "CrateSpot0", "CrateSpot1" }
                     .Any(s => Near(i.transform.position, storage.transform.Find(s).position))));
                 Assert.Equal(!storage.Anchors[1].IsConnected, items.Any(i => Near(i.transform.position, storage.transform.Find("ByDoorSpot").position)));
             }
@@ -346,6 +346,28 @@ namespace Game.Tests
             }
             Run(0.1f);
             Assert.True(room.IsPowered.CurrentValue);
+        }
+
+        // Device lines, as the start reads them.
+        private static void Device(string lines) { foreach (var line in lines.Split('\n')) Example.Device.Apply(line); }
+
+        [Fact]
+        public void PlayerWalksOutOfTheShipThroughTheFirstRoomIntoTheNextAndBackAboardBeforeTheReturn()
+        {
+            HostGame();
+            Device("mouse -4500 0\nwait 0.2\ndown <Keyboard>/e\nwait 0.6\nup <Keyboard>/e\nwait 8");
+            var player = Host();
+            var doorway = FirstRoom().Anchors.Single(a => a.IsConnected).transform;
+            var next = RoomAt(doorway.position + doorway.forward + Vector3.up);
+            Device("mouse 4500 0\nwait 0.2\ndown <Keyboard>/w\nwait 4\nup <Keyboard>/w\nwait 4");
+            Assert.Equal(next, RoomAt(player.transform.position + Vector3.up));
+            Assert.Contains(Log, l => l.Contains("Player out the ship"));
+
+            Device("mouse 9000 0\nwait 0.2\ndown <Keyboard>/w\nwait 5\nup <Keyboard>/w");
+            Assert.EndsWith("Player in the ship: " + player.SteamId, Log.Last(l => l.Contains("the ship:")));
+            Object.FindObjectOfType<Game.Infrastructure.Core.Ship.ShipLever>().Interact(player);
+            Run(9f);
+            Assert.False(player.GetComponent<PlayerCharge>().IsDead);
         }
     }
 }
