@@ -369,5 +369,38 @@ namespace Game.Tests
             Run(9f);
             Assert.False(player.GetComponent<PlayerCharge>().IsDead);
         }
+
+        [Fact]
+        public void CrawlerOnTheCeilingLeapsAtAPlayerStandingOnTheFloorBelow()
+        {
+            Trip();
+            var crawler = Only(SomeCrawler());
+            var ceiling = RoomAt(crawler.transform.position).SpawnAnchors.First(a => a.LocationType == SpawnLocationType.Ceiling).transform;
+            crawler.transform.SetPositionAndRotation(ceiling.position, ceiling.rotation);
+            var player = Host();
+            Teleport(player, ceiling.position + Vector3.down * (World.RoomHeight - 0.4f));
+            Run(1f);
+            Assert.Equal(World.RoomHeight - 0.4f - player.GetComponent<CharacterController>().skinWidth, ceiling.position.y - player.transform.position.y, 3);
+            Assert.Equal(player.netIdentity, Object.FindObjectOfType<AttachedCrawlerEnemy>().Victim);
+        }
+
+        [Fact]
+        public void TurningBesideAWallThenWalkingOnNeverEntersIt()
+        {
+            Trip();
+            var wall = FirstRoom().transform.Find("Side1/Wall").GetComponent<BoxCollider>().bounds;
+            var player = Host();
+            var body = player.GetComponent<CharacterController>();
+            Teleport(player, FirstRoom().transform.TransformPoint(new Vector3(4.35f, 0.2f, 0f)));
+            Run(0.1f);
+            Input.MoveMouse(new Vector2(2250f, 0f));  // about 45° toward the wall
+            Input.Press("<Keyboard>/w");
+            for (int i = 0; i < 60; i++)
+            {
+                Engine.Step(Frame);
+                Assert.True(body.bounds.max.x <= wall.min.x + 1e-3f);
+            }
+            Assert.True(player.transform.eulerAngles.y > 30f);
+        }
     }
 }

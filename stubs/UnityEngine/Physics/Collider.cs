@@ -16,7 +16,9 @@ namespace UnityEngine
 
         internal bool Live => this != null && enabled && gameObject.activeInHierarchy;
 
-        public Bounds bounds => PhysicsSimulation.BoxAround(LocalCenter, LocalSize * 0.5f, transform.TransformPoint);
+        public Bounds bounds => PhysicsSimulation.BoxAround(LocalCenter, LocalSize * 0.5f, ToWorld);
+
+        internal virtual Vector3 ToWorld(Vector3 local) => transform.TransformPoint(local);
     }
 
     public class BoxCollider : Collider
