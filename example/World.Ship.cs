@@ -70,6 +70,8 @@ namespace Example
             var ship = NetObj("Ship");
             var shipComponent = ship.AddComponent<Ship>();
             var volume = Box(ship, new Vector3(0f, ShipSize.y / 2f - 0.5f, 0f), ShipSize, true);
+            // On the rooms' layer: the station's generator keeps its rooms out of the ship.
+            ship.layer = DungeonLayer;
             Box(Obj("Floor", ship.transform), new Vector3(0f, -0.5f, 0f), new Vector3(ShipSize.x, 1f, ShipSize.z), false);
             var gravity = Obj("GravityZone", ship.transform);
             Box(gravity, volume.center, ShipSize, true);
@@ -220,7 +222,10 @@ namespace Example
             Assets.Set(visual, "_unlockableItem", ShredderUnlock);
             Assets.Set(visual, "_animator", new List<Animator> { Animated(fish, "ShredderFish") });
             Assets.Set(visual, "_fish", fish);
-            Assets.Set(visual, "_tarpaulin", Obj("ShredderTarpaulin", visual.transform));
+            // The tarpaulin covers the shredder's volume, so nothing reaches it while locked.
+            var tarpaulin = Obj("ShredderTarpaulin", visual.transform);
+            Box(tarpaulin, Vector3.zero, new Vector3(1.6f, 1.1f, 1.6f), false);
+            Assets.Set(visual, "_tarpaulin", tarpaulin);
             Assets.Set(visual, "_shredVfx", Obj("Vfx", visual.transform).AddComponent<VisualEffect>());
             Assets.Set(shredder, "_rewardPerItem", 15);
             Assets.Set(shredder, "_audio", audio);

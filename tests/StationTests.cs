@@ -94,7 +94,7 @@ namespace Game.Tests
             foreach (var storage in rooms.Where(r => r.name.StartsWith("Storage")))
             {
                 bool crates = storage.transform.Find("Crates").gameObject.activeSelf;
-                Assert.Equal(crates ? 2 : 0, items.Count(i => i.transform.position.y > 0.4f && new[] { "CrateSpot0", "CrateSpot1" }
+                Assert.Equal(crates ? 2 : 0, items.Count(i => i.transform.position.y > storage.transform.position.y + 0.4f && new[] { "CrateSpot0", "CrateSpot1" }
                     .Any(s => Near(i.transform.position, storage.transform.Find(s).position))));
                 Assert.Equal(!storage.Anchors[1].IsConnected, items.Any(i => Near(i.transform.position, storage.transform.Find("ByDoorSpot").position)));
             }
@@ -124,17 +124,21 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void UnpoweredRoomFloatsPlayersUntilItsRepairableIsRepaired()
+        public void UnpoweredRoomFloatsPlayersAndItemsUntilItsRepairableIsRepaired()
         {
             Trip();
             var repairable = Object.FindObjectsOfType<HoleItem>().First(r => r.gameObject.scene.name == "GenerationTest");
             var room = RoomAt(repairable.transform.position);
             var zone = room.GetComponentInChildren<GravityZone>();
             var player = Host();
+            // The hole's tool and any junk, spawned half a metre up.
+            var items = Object.FindObjectsOfType<WorldItem>().Where(i => BoundsOf(room).bounds.Contains(i.transform.position)).ToList();
+            Assert.NotEmpty(items);
             Teleport(player, Center(room));
             Run(0.5f);
             Assert.False(zone.Enabled);
             Assert.IsType<ZeroGravityState>(player.GetComponent<PlayerMovement>().Context.CurrentState);
+            Assert.All(items, i => Assert.True(i.transform.position.y > room.transform.position.y + 0.45f, "floats"));
 
             repairable.Repair();
             Run(1f);
@@ -142,6 +146,7 @@ namespace Game.Tests
             Assert.True(zone.Enabled);
             Assert.IsNotType<ZeroGravityState>(player.GetComponent<PlayerMovement>().Context.CurrentState);
             Assert.True(player.transform.position.y < room.transform.position.y + 0.3f, "the player falls to the floor");
+            Assert.All(items, i => Assert.True(i.transform.position.y < room.transform.position.y + 0.4f, "falls"));
         }
 
         private static CrawlerEnemy SomeCrawler() => Object.FindObjectsOfType<CrawlerEnemy>().First();
@@ -340,6 +345,83 @@ namespace Game.Tests
             var path = new NavMeshPath();
             jelly.Agent.CalculatePath(FirstRoom().transform.position + Vector3.up * World.RoomHeight, path);
             Assert.NotEqual(NavMeshPathStatus.PathComplete, path.status);
+        }
+
+        [Fact]
+        public void StationRepairablesFaceIntoTheirRoomsAndTheVentilationsFourScrewsPowerItsRoom()
+        {
+            Trip();
+            foreach (var old in Object.FindObjectsOfType<BaseRepairableItem>()) NetworkServer.Destroy(old.gameObject);
+            Generate(1);
+            Run(0.1f);
+            foreach (var repairable in Object.FindObjectsOfType<BaseRepairableItem>().Where(r => r is HoleItem || r is VentItem))
+                Assert.True(Vector3.Dot(repairable.transform.forward, Center(RoomAt(repairable.transform.position)) - repairable.transform.position) > 0f);
+            var vent = Object.FindObjectOfType<VentItem>();
+            var room = RoomAt(vent.transform.position);
+            foreach (var screw in vent.SpawnedScrews)
+            {
+                // In sight from the middle of the room, not behind the wall.
+                var eye = new Vector3(Center(room).x, screw.transform.position.y, Center(room).z);
+                Assert.True(Physics.Raycast(eye, screw.transform.position - eye, out var hit) && hit.collider.gameObject == screw.gameObject);
+                screw.Repair();
+            }
+            Run(0.1f);
+            Assert.True(room.IsPowered.CurrentValue);
+        }
+
+        // Device lines, as the start reads them.
+        private static void Device(string lines) { foreach (var line in lines.Split('\n')) Example.Device.Apply(line); }
+
+        [Fact]
+        public void PlayerWalksOutOfTheShipThroughTheFirstRoomIntoTheNextAndBackAboardBeforeTheReturn()
+        {
+            HostGame();
+            Device("mouse -4500 0\nwait 0.2\ndown <Keyboard>/e\nwait 0.6\nup <Keyboard>/e\nwait 8");
+            var player = Host();
+            var doorway = FirstRoom().Anchors.Single(a => a.IsConnected).transform;
+            var next = RoomAt(doorway.position + doorway.forward + Vector3.up);
+            Device("mouse 4500 0\nwait 0.2\ndown <Keyboard>/w\nwait 4\nup <Keyboard>/w\nwait 4");
+            Assert.Equal(next, RoomAt(player.transform.position + Vector3.up));
+            Assert.Contains(Log, l => l.Contains("Player out the ship"));
+
+            Device("mouse 9000 0\nwait 0.2\ndown <Keyboard>/w\nwait 5\nup <Keyboard>/w");
+            Assert.EndsWith("Player in the ship: " + player.SteamId, Log.Last(l => l.Contains("the ship:")));
+            Object.FindObjectOfType<Game.Infrastructure.Core.Ship.ShipLever>().Interact(player);
+            Run(9f);
+            Assert.False(player.GetComponent<PlayerCharge>().IsDead);
+        }
+
+        [Fact]
+        public void CrawlerOnTheCeilingLeapsAtAPlayerStandingOnTheFloorBelow()
+        {
+            Trip();
+            var crawler = Only(SomeCrawler());
+            var ceiling = RoomAt(crawler.transform.position).SpawnAnchors.First(a => a.LocationType == SpawnLocationType.Ceiling).transform;
+            crawler.transform.SetPositionAndRotation(ceiling.position, ceiling.rotation);
+            var player = Host();
+            Teleport(player, ceiling.position + Vector3.down * (World.RoomHeight - 0.4f));
+            Run(1f);
+            Assert.Equal(World.RoomHeight - 0.4f - player.GetComponent<CharacterController>().skinWidth, ceiling.position.y - player.transform.position.y, 3);
+            Assert.Equal(player.netIdentity, Object.FindObjectOfType<AttachedCrawlerEnemy>().Victim);
+        }
+
+        [Fact]
+        public void TurningBesideAWallThenWalkingOnNeverEntersIt()
+        {
+            Trip();
+            var wall = FirstRoom().transform.Find("Side1/Wall").GetComponent<BoxCollider>().bounds;
+            var player = Host();
+            var body = player.GetComponent<CharacterController>();
+            Teleport(player, FirstRoom().transform.TransformPoint(new Vector3(4.35f, 0.2f, 0f)));
+            Run(0.1f);
+            Input.MoveMouse(new Vector2(2250f, 0f));  // about 45° toward the wall
+            Input.Press("<Keyboard>/w");
+            for (int i = 0; i < 60; i++)
+            {
+                Engine.Step(Frame);
+                Assert.True(body.bounds.max.x <= wall.min.x + 1e-3f);
+            }
+            Assert.True(player.transform.eulerAngles.y > 30f);
         }
     }
 }
