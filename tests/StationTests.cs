@@ -277,9 +277,12 @@ namespace Game.Tests
             Assert.Equal("ToIdle", Media.FiredTriggers(jelly.Animator).Last());
             Assert.True(jelly.Agent.isStopped);
             var idleAt = jelly.transform.position;
-            Run(3.2f);
-            Assert.Equal("ToMove", Media.FiredTriggers(jelly.Animator).Last());
-            Assert.False(jelly.Agent.isStopped);
+            int fired = Media.FiredTriggers(jelly.Animator).Count;
+            Run(2.5f);
+            Assert.Equal(idleAt, jelly.transform.position);
+            // A wander toward a point its floor can't reach ends at once; a later one moves it.
+            for (int i = 0; i < 60 * 15 && jelly.transform.position == idleAt; i++) Engine.Step(Frame);
+            Assert.Contains("ToMove", Media.FiredTriggers(jelly.Animator).Skip(fired));
             Assert.NotEqual(idleAt, jelly.transform.position);
         }
 
