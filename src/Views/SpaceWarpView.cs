@@ -48,33 +48,28 @@ namespace Game.Infrastructure.Core.Views
 
         private IEnumerator ActivateParticles()
         {
+            // The effect holds the multiplied value; the ramp runs on the raw amount and starts from
+            // the current one, so reversing mid-ramp continues smoothly.
+            var amount = _warpEffect.GetFloat(WarpAmountKey) / _effectMultiplier;
+
             if (_warpActive)
             {
                 _warpEffect.Play();
-                // Starts from the current raw amount, so reversing mid-ramp continues smoothly.
-                var amount = _warpEffect.GetFloat(WarpAmountKey) / _effectMultiplier;
                 
                 // Ends early if Stop is called; with _rate at 0 this loop never finishes.
                 while (amount < 1f && _warpActive)
                 {
                     amount += _rate * Time.deltaTime;
-                    // The effect gets the multiplied value while cylinders get the raw 0..1
-                    // amount, e.g. amount 0.5 with multiplier 4 sets WarpAmount to 2.
-                    _warpEffect.SetFloat(WarpAmountKey, amount * _effectMultiplier);
-                    _cylinderRenderers.ForEach(r => r.material.SetFloat(ActiveCylinderKey, amount));
+                    SetAmount(amount);
                     yield return null;
                 }
             }
             else
             {
-                // The effect holds the multiplied value; the fade runs on the raw amount.
-                var amount = _warpEffect.GetFloat(WarpAmountKey) / _effectMultiplier;
-                
                 while (amount > 0f)
                 {
                     amount -= _rate * Time.deltaTime;
-                    _warpEffect.SetFloat(WarpAmountKey, amount * _effectMultiplier);
-                    _cylinderRenderers.ForEach(r => r.material.SetFloat(ActiveCylinderKey, amount));
+                    SetAmount(amount);
                     yield return null;
                 }
                 
@@ -82,6 +77,16 @@ namespace Game.Infrastructure.Core.Views
                 _warpEffect.SetFloat(WarpAmountKey, 0f);
                 _warpEffect.Stop();
             }
+        }
+
+        /// <summary>
+        /// The effect gets the multiplied value while cylinders get the raw 0..1 amount,
+        /// e.g. amount 0.5 with multiplier 4 sets WarpAmount to 2.
+        /// </summary>
+        private void SetAmount(float amount)
+        {
+            _warpEffect.SetFloat(WarpAmountKey, amount * _effectMultiplier);
+            _cylinderRenderers.ForEach(r => r.material.SetFloat(ActiveCylinderKey, amount));
         }
     }
 }
