@@ -353,6 +353,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Thrown_BatteryStoppedByTheLockerFallsToTheFloorHittingBoth()
+        {
+            HostGame();
+            Give(World.Battery);
+            var locker = Named<Locker>("Locker").transform.position;
+            Player.transform.SetPositionAndRotation(new Vector3(locker.x, 0.05f, locker.z + 1.9f), Quaternion.Euler(0f, 180f, 0f));
+            Input.MoveMouse(new Vector2(0f, 850f));  // from the floor up to the locker's front, 1.4 m ahead
+            Run(Frame * 2);
+            var battery = Throw(0.5f);
+            Run(2f);
+            Assert.InRange(battery.transform.position.y, 0.1f, 0.2f);  // on the floor, not asleep against the locker
+            Assert.Equal(70f, Charge(battery));  // a hit on the locker, then one on the floor
+        }
+
+        [Fact]
         public void Thrown_SnackBreaksOnAHardHitLeavingAStainButSurvivesADrop()
         {
             HostGame();

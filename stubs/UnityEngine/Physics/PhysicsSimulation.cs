@@ -1,6 +1,7 @@
 // Stand-in for the Unity physics engine's world (Unity engine internals): one world for every scene; the step
 // on StandIn.Engine.PhysicsStep moves rigidbodies, stops them at colliders (a contact stops the axis it hit, and its
-// friction slows the sliding along it), and sends collision and trigger messages.
+// friction slows the sliding along it), lets a body sleep only at rest on something or where nothing pulls it, and
+// sends collision and trigger messages.
 using System;
 using System.Collections.Generic;
 
@@ -111,6 +112,9 @@ namespace UnityEngine
 
             var own = world.FindAll(s => !s.c.isTrigger && s.rb == body);
             Vector3 motion = v * dt;
+            Vector3 pull = body.useGravity ? Physics.gravity : Vector3.zero;
+            // At rest only on something that holds it against the pull, or where nothing pulls.
+            bool held = pull.sqrMagnitude == 0f;
             if (own.Count > 0)
             {
                 var box = own[0].b;
@@ -118,7 +122,11 @@ namespace UnityEngine
                 var hits = new List<(int axis, Collider c, Vector3 n)>();
                 motion = Sweep(world, box, motion, s => s.rb == body, (axis, c, n) => hits.Add((axis, c, n)));
                 Vector3 before = v;
-                foreach (var (axis, _, _) in hits) v[axis] = 0f;
+                foreach (var (axis, _, n) in hits)
+                {
+                    v[axis] = 0f;
+                    held |= Vector3.Dot(n, pull) < 0f;
+                }
                 // Friction: each contact takes up to Friction times the speed it stopped off the sliding speed.
                 foreach (var (axis, _, _) in hits)
                 {
@@ -134,7 +142,7 @@ namespace UnityEngine
             foreach (var s in world.FindAll(s => s.rb == body)) s.b = s.c.bounds;
             body.SetVelocityQuiet(v);
             body.SetAngularVelocityQuiet(w);
-            if (v.sqrMagnitude < 1e-6f && w.sqrMagnitude < 1e-6f) body.m_Sleeping = true;
+            if (held && v.sqrMagnitude < 1e-6f && w.sqrMagnitude < 1e-6f) body.m_Sleeping = true;
         }
 
         static void OnContact(Rigidbody body, List<Shape> own, Bounds box, Collider other, Vector3 normal, Vector3 velocity)
