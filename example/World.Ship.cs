@@ -222,9 +222,10 @@ namespace Example
             Assets.Set(visual, "_unlockableItem", ShredderUnlock);
             Assets.Set(visual, "_animator", new List<Animator> { Animated(fish, "ShredderFish") });
             Assets.Set(visual, "_fish", fish);
-            // The tarpaulin covers the shredder's volume, so nothing reaches it while locked.
+            // The tarpaulin covers the shredder's volume by more than an item stuck on it reaches in (its
+            // collider's half size less the 0.01 lift), so nothing reaches the shredder while locked.
             var tarpaulin = Obj("ShredderTarpaulin", visual.transform);
-            Box(tarpaulin, Vector3.zero, new Vector3(1.6f, 1.1f, 1.6f), false);
+            Box(tarpaulin, Vector3.zero, new Vector3(1.9f, 1.4f, 1.9f), false);
             Assets.Set(visual, "_tarpaulin", tarpaulin);
             Assets.Set(visual, "_shredVfx", Obj("Vfx", visual.transform).AddComponent<VisualEffect>());
             Assets.Set(shredder, "_rewardPerItem", 15);

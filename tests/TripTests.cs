@@ -2,6 +2,8 @@ using System.IO;
 using System.Linq;
 using Example;
 using Game.Infrastructure.Core.Interactions.World;
+using Game.Infrastructure.Core.Interactions.World.Actions.Base;
+using Game.Infrastructure.Core.Interactions.World.Actions.Boombox;
 using Game.Infrastructure.Core.Player;
 using Game.Infrastructure.Core.Player.Charge;
 using Game.Infrastructure.Core.Quota;
@@ -210,11 +212,16 @@ namespace Game.Tests
             HostGame();
             var fish = Find<Animator>("Fish");
             var battery = Find<WorldItem>("Battery");
-            // Thrown at the locked shredder: the tarpaulin stops it.
-            battery.transform.position = World.ShredderPosition + new Vector3(0f, 0.7f, 2.5f);
-            battery.GetComponent<Rigidbody>().linearVelocity = new Vector3(0f, 0f, -5f);
-            Run(1f);
-            Assert.True(battery != null);
+            var snail = Find<WorldItem>("BoomboxSnail");
+            // Thrown at the locked shredder: the tarpaulin stops them, and the snail sticks to it.
+            foreach (var item in new[] { battery, snail })
+            {
+                item.transform.position = World.ShredderPosition + new Vector3(0f, 0.7f, 2.5f);
+                item.GetComponent<Rigidbody>().linearVelocity = new Vector3(0f, 0f, -5f);
+                Run(1f);
+            }
+            Assert.True(battery != null && snail != null);
+            Assert.True(ItemStateData.Deserialize<SnailData>(snail.State).IsStuck);
             Assert.Equal(0, Money.Money.CurrentValue);
             Press(ShopButtonType.Next);
             Press(ShopButtonType.Buy);

@@ -115,13 +115,14 @@ namespace UnityEngine
             Vector3 pull = body.useGravity ? Physics.gravity : Vector3.zero;
             // At rest only on something that holds it against the pull, or where nothing pulls.
             bool held = pull.sqrMagnitude == 0f;
+            var hits = new List<(int axis, Collider c, Vector3 n)>();
+            Vector3 before = v;
+            Bounds box = default;
             if (own.Count > 0)
             {
-                var box = own[0].b;
+                box = own[0].b;
                 foreach (var s in own) box.Encapsulate(s.b);
-                var hits = new List<(int axis, Collider c, Vector3 n)>();
                 motion = Sweep(world, box, motion, s => s.rb == body, (axis, c, n) => hits.Add((axis, c, n)));
-                Vector3 before = v;
                 foreach (var (axis, _, n) in hits)
                 {
                     v[axis] = 0f;
@@ -134,7 +135,6 @@ namespace UnityEngine
                     v = slide > cut ? v * (1f - cut / slide) : Vector3.zero;
                 }
                 box.center += motion;
-                foreach (var (axis, other, n) in hits) OnContact(body, own, box, other, n, before);
             }
             body.transform.position += motion;
             if (w.sqrMagnitude > 0f)
@@ -143,6 +143,8 @@ namespace UnityEngine
             body.SetVelocityQuiet(v);
             body.SetAngularVelocityQuiet(w);
             if (held && v.sqrMagnitude < 1e-6f && w.sqrMagnitude < 1e-6f) body.m_Sleeping = true;
+            // After the move, as Unity sends them after its step: a handler that places the body keeps its place.
+            foreach (var (_, other, n) in hits) OnContact(body, own, box, other, n, before);
         }
 
         static void OnContact(Rigidbody body, List<Shape> own, Bounds box, Collider other, Vector3 normal, Vector3 velocity)
