@@ -189,7 +189,21 @@ namespace Game.Tests
             float drained = charge.Charge;
             Run(1f);
             Assert.Equal(drained, charge.Charge);
-            Assert.True(Physics.Raycast(jumped.transform.position + jumped.transform.up * 0.5f, -jumped.transform.up, 1f, 1 << World.SurfaceLayer), "landed on a surface");
+            Assert.True(Physics.Raycast(jumped.transform.position + jumped.transform.up * 0.5f, -jumped.transform.up, out var hit, 1f, 1 << World.SurfaceLayer), "landed on a surface");
+            Assert.True(Vector3.Angle(jumped.transform.up, hit.normal) < 1f, "stands upright on it");
+        }
+
+        [Fact]
+        public void CrawlerLeapingAtATeammateWhoLeavesGoesBackToIdle()
+        {
+            var victim = Trip(teammate: true);
+            var crawler = Only(SomeCrawler());
+            var start = crawler.transform.position;
+            Teleport(victim.identity, Center(RoomAt(start)));
+            for (int i = 0; i < 120 && crawler.transform.position == start; i++) Engine.Step(Frame);
+            Network.RemoveRemotePlayer(victim);
+            Run(3.5f);
+            Assert.Equal(new[] { "ToIdle", "ToMove" }, Media.FiredTriggers(crawler.Animator).TakeLast(2));
         }
 
         [Fact]

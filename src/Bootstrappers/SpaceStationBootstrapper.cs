@@ -75,8 +75,8 @@ namespace Game.Infrastructure.Core.Bootstrappers
 
             this.Log("Navmesh build complete");
 
-            // If no scene named "GenerationTest" is loaded, this handle is invalid.
-            var previewScene = SceneManager.GetSceneByName("GenerationTest");
+            // Back into the station's own scene, where the generator put them.
+            var previewScene = gameObject.scene;
             foreach (var room in spawnedRooms)
                 SceneManager.MoveGameObjectToScene(room.gameObject, previewScene);
 

@@ -50,6 +50,7 @@ namespace Game.Infrastructure.Core.Gravity
             // damping.
             _defaultDrag = _rigidbody.linearDamping;
             _defaultAngularDrag = _rigidbody.angularDamping;
+            _hasGravity = _rigidbody.useGravity;
         }
 
         public void SetForcedZeroGravity(bool enable)

@@ -98,6 +98,10 @@ namespace Game.Infrastructure.Core.Enemy.CrawlerEnemy
         public override void OnStartServer()
         {
             base.OnStartServer();
+            // The hook does not run on a dedicated server for the spawn value, so the victim's
+            // charge is taken here too.
+            if (Victim != null)
+                Victim.TryGetComponent(out _currentPlayerCharge);
             // The token is cancelled when this object is destroyed, so an early removal or a
             // victim death stops the pending detach.
             DetachAfterDelayAsync(this.GetCancellationTokenOnDestroy()).Forget();
@@ -170,8 +174,6 @@ namespace Game.Infrastructure.Core.Enemy.CrawlerEnemy
             ChangeVoiceOnPlayer(true);
             if (Victim.TryGetComponent(out PlayerCharge playerCharge))
             {
-                // Only assigned where the hook runs, so Update on the server depends on it having
-                // fired for the Victim value.
                 _currentPlayerCharge = playerCharge;
             }
         }

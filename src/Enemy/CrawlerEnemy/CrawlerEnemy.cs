@@ -78,6 +78,7 @@ namespace Game.Infrastructure.Core.Enemy.CrawlerEnemy
             // All handlers switch states on the server; attack is entered from idle or move only
             // when a visible target exists and cooldown has ended.
             jumpOffState.OnJumpPerformed += () => _stateMachine.SetState<CrawlerIdleState>();
+            attackState.OnTargetLost += () => _stateMachine.SetState<CrawlerIdleState>();
             
             idleState.Performed += () => _stateMachine.SetState<CrawlerMoveState>();
             moveState.Performed += () => _stateMachine.SetState<CrawlerIdleState>();

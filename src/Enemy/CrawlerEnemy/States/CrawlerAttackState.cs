@@ -1,3 +1,4 @@
+using System;
 using Game.Infrastructure.Core.StateMachine;
 using Mirror;
 using UnityEngine;
@@ -12,6 +13,8 @@ namespace Game.Infrastructure.Core.Enemy.CrawlerEnemy.States
         private Vector3 _startPosition;
         private float _jumpProgress;
         private readonly float _jumpDuration = 0.4f;
+
+        public event Action OnTargetLost;
 
         public CrawlerAttackState(CrawlerEnemy enemy)
         {
@@ -31,9 +34,12 @@ namespace Game.Infrastructure.Core.Enemy.CrawlerEnemy.States
 
         public void Tick()
         {
-            // A destroyed target leaves the crawler stuck in this state.
+            // A destroyed or disconnected target ends the leap.
             if (_target == null)
+            {
+                OnTargetLost?.Invoke();
                 return;
+            }
 
             // Progress climbs 1 / 0.4 per second, so the leap lasts 0.4 s.
             _jumpProgress += Time.deltaTime / _jumpDuration;

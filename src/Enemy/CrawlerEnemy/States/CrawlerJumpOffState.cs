@@ -46,8 +46,8 @@ namespace Game.Infrastructure.Core.Enemy.CrawlerEnemy.States
 
             _enemy.transform.position = Vector3.Lerp(_startPosition, _targetPosition, _jumpProgress);
 
-            // Uses the current up each frame, so the target rotation shifts as the crawler turns.
-            Quaternion rotationDelta = Quaternion.FromToRotation(_enemy.transform.up, _targetNormal);
+            // From the up it started with, so the target rotation stays put as the crawler turns.
+            Quaternion rotationDelta = Quaternion.FromToRotation(_startRotation * Vector3.up, _targetNormal);
             Quaternion targetRotation = rotationDelta * _startRotation;
             // Slerp clamps at 1, holding the final orientation once landed.
             _enemy.transform.rotation = Quaternion.Slerp(_startRotation, targetRotation, _jumpProgress);

@@ -30,7 +30,8 @@ namespace Game.Infrastructure.Core.Items.RepairableItems.Hole
         [Command(requiresAuthority = false)]
         public void CmdAddProgress(float amountToAdd)
         {
-            if (IsRepaired) return;
+            // A client's turn is at most half a circle a frame.
+            if (IsRepaired || !(amountToAdd > 0f && amountToAdd <= 0.5f)) return;
             
             _currentProgress += amountToAdd;
             

@@ -32,6 +32,7 @@ namespace Game.Infrastructure.Core.Interactions.World.Actions.Battery
         [SerializeField] private float _vfxOffset = .01f;
         
         private Material _powerCellMaterial;
+        private Material[] _materials;
         private float _currentCharge;
 
         private void Awake()
@@ -45,14 +46,13 @@ namespace Game.Infrastructure.Core.Interactions.World.Actions.Battery
             {
                 // Reading materials gives this renderer its own material copies, which OnDestroy
                 // destroys.
-                _powerCellMaterial = _meshRenderer.materials[_materialIndex];
+                _materials = _meshRenderer.materials;
+                _powerCellMaterial = _materials[_materialIndex];
             }
         }
 
         public override void UpdateData(byte[] data)
         {
-            if (data == null  || data.Length == 0) return;
-            
             var batteryData = ItemStateData.Deserialize<BatteryData>(data);
             _currentCharge = batteryData.Charge;
             
@@ -98,10 +98,10 @@ namespace Game.Infrastructure.Core.Interactions.World.Actions.Battery
         
         private void OnDestroy()
         {
-            if (_powerCellMaterial != null)
-            {
-                Destroy(_powerCellMaterial);
-            }
+            if (_materials == null) return;
+
+            foreach (var material in _materials)
+                Destroy(material);
         }
     }
 }
