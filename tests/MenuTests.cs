@@ -163,6 +163,14 @@ namespace Game.Tests
             Assert.Equal(1f, Settings.Audio.MusicVolume.Value);
             Assert.True(Settings.Audio.PushToTalk.Value);
             Assert.Equal(0.5f, Media.AudioPlays.Last().Volume, 3);
+
+            // The saved USB Mic is unplugged now: the player records from the default device.
+            Media.Click("HostButton");
+            Run(1f);
+            Media.Click("StartButton");
+            Run(1f);
+            Assert.Null(NetworkClient.localPlayer.GetComponentInChildren<VcMicAudioInput>().SelectedDevice);
+            Assert.DoesNotContain(Log, l => l.StartsWith("Exception") || l.StartsWith("Error"));
         }
 
         [Fact]

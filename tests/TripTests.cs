@@ -314,6 +314,9 @@ namespace Game.Tests
         [Fact]
         public void ProgressSurvivesAHostRestartAndTheFirstStartNeedsNoFiles()
         {
+            // A blank unlock save, as an interrupted write leaves, reads as no unlocks.
+            Directory.CreateDirectory(SavePath(""));
+            File.WriteAllText(SavePath("ship_unlocks_save.json"), "");
             HostGame();
             Assert.Contains(Log, l => l.StartsWith("Warning") && l.Contains("[Ship] Save file doesn't exist"));
             Assert.DoesNotContain(Log, l => l.StartsWith("Error") || l.StartsWith("Exception"));
@@ -347,7 +350,8 @@ namespace Game.Tests
         public void SavedItemsFillTheirShelvesInOrderAndOnesWithoutAPointAreNotSpawned()
         {
             // Nine batteries saved: the shop shelf holds two, the shelf for any item six.
-            var data = new ShipData();
+            // An item the database no longer has is skipped; the rest still come back.
+            var data = new ShipData { Items = { new SaveItemData { Id = 1, Data = new byte[0] } } };
             for (int i = 0; i < 9; i++)
                 data.Items.Add(new SaveItemData { Id = Animator.StringToHash("Battery"), Data = System.Text.Encoding.UTF8.GetBytes("{}") });
             Directory.CreateDirectory(Path.Combine(DataPath, "Saves"));
@@ -358,6 +362,7 @@ namespace Game.Tests
                 .Select(w => w.transform.position.z).OrderBy(z => z).ToList();
             Assert.Equal(new[] { -8f, -7.4f, 5f, 5.6f, 6.2f, 6.8f, 7.4f, 8f }, shelved.Select(z => (float)System.Math.Round(z, 1)));
             Assert.Single(Log, l => l.Contains("Cannot spawn prefab"));
+            Assert.Single(Log, l => l.Contains("Not found item in item database"));
         }
 
         [Fact]

@@ -53,9 +53,10 @@ namespace Game.Infrastructure.Core.Player
         
         private void OnInputDeviceChanged(int index)
         {
-            // The index goes straight into Microphone.devices, so it has to be within the current
-            // device list or this throws.
-            _audioInput.SetSelectedDevice(Microphone.devices[index]);
+            // An index past the current device list (an unplugged device) records from the default
+            // device, named null.
+            var devices = Microphone.devices;
+            _audioInput.SetSelectedDevice(index >= 0 && index < devices.Length ? devices[index] : null);
         }
         
         private void OnDestroy()

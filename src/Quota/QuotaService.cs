@@ -99,9 +99,12 @@ namespace Game.Infrastructure.Core.Quota
             // Per-player saves sit in the same folder under a "player_" prefix and are wiped
             // together with the quota and money.
             string playerSavesPath = Path.Combine(Application.persistentDataPath, SavePath);
-            foreach (var file in Directory.GetFiles(playerSavesPath, "player_*"))
+            if (Directory.Exists(playerSavesPath))
             {
-                File.Delete(file);
+                foreach (var file in Directory.GetFiles(playerSavesPath, "player_*"))
+                {
+                    File.Delete(file);
+                }
             }
         }
         

@@ -337,7 +337,7 @@ namespace Game.Infrastructure.Core.Ship
                 if (!prefab)
                 {
                     this.LogError("Not found item in item database");
-                    return;
+                    continue;
                 }
 
                 var instance = Instantiate(prefab);

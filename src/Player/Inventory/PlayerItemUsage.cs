@@ -167,7 +167,7 @@ namespace Game.Infrastructure.Core.Player.Inventory
             if (!NetworkClient.active)
                 return;
 
-            if (!isLocalPlayer || !enabled)
+            if (!isLocalPlayer || !_enabled)
                 return;
 
             UpdateCurrentItemData();

@@ -87,8 +87,8 @@ namespace Game.Infrastructure.Core.Services.Unlock
             if (File.Exists(path))
             {
                 string json = File.ReadAllText(path);
-                // A file that parses to null replaces _shipUnlockData with null.
-                _shipUnlockData = JsonUtility.FromJson<ShipUnlockData>(json);
+                // A blank file, such as one from an interrupted write, reads as no unlocks.
+                _shipUnlockData = JsonUtility.FromJson<ShipUnlockData>(json) ?? new ShipUnlockData();
             }
         }
 

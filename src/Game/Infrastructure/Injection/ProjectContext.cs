@@ -37,8 +37,7 @@ namespace Game.Infrastructure.Injection
         }
         
         /// <summary>
-        /// The rejected duplicate also reaches here and clears _instance, despite not being the
-        /// instance.
+        /// The rejected duplicate also reaches here, but only the instance clears _instance.
         /// </summary>
         private void OnDestroy()
         {
@@ -47,7 +46,8 @@ namespace Game.Infrastructure.Injection
                 installer.Dispose();
             }
             
-            _instance = null;
+            if (_instance == this)
+                _instance = null;
         }
     }
 }
