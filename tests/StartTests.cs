@@ -118,6 +118,11 @@ namespace Game.Tests
             Host();
             Assert.True(Find("Head1").activeSelf && Find("HeadColor2").activeSelf && Find("BodyColor1").activeSelf);
             Assert.False(Find("Head0").activeSelf || Find("BodyColor0").activeSelf);
+
+            // Colour 3 is the last of the atlas' first row; the next head shows it too.
+            Media.Click("HeadColorNextButton");
+            Media.Click("HeadNextButton");
+            Assert.Equal(new Vector4(1f, 1f, 0.75f, 0.25f), Media.BlockVector(Find("Head2").GetComponent<Renderer>(), "_BaseMap_ST"));
         }
 
         [Fact]

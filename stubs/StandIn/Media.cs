@@ -103,5 +103,13 @@ namespace StandIn
 
         // The global shader vector of that name (Shader.SetGlobalVector), zero when none was set.
         public static Vector4 GlobalVector(string name) => Shader.Globals.Get<Vector4>(Shader.PropertyToID(name));
+
+        // The vector of that name in the renderer's property block, zero when none was set.
+        public static Vector4 BlockVector(Renderer renderer, string name)
+        {
+            var block = new MaterialPropertyBlock();
+            renderer.GetPropertyBlock(block);
+            return block.Props.Get<Vector4>(Shader.PropertyToID(name));
+        }
     }
 }

@@ -51,6 +51,7 @@ namespace Game.Infrastructure.Core.Lobby.SkinCustomization
 		
 			_skinData.Head = index;
 			_heads[index].Key.gameObject.SetActive(true);
+			OnHeadColorChosen(_skinData.HeadColor);
 		}
 
 		private void OnHeadColorChosen(int index)
@@ -62,7 +63,7 @@ namespace Game.Infrastructure.Core.Lobby.SkinCustomization
 				var block = new MaterialPropertyBlock();
 				headRenderer.GetPropertyBlock(block);
 				block.SetVector(MainTextSt,
-					new Vector4(1, 1, 0.25f * _skinData.HeadColor % 1, 0.25f + (0.25f * Mathf.RoundToInt(_skinData.HeadColor * 0.25f))));
+					new Vector4(1, 1, 0.25f * _skinData.HeadColor % 1, 0.25f + (0.25f * Mathf.FloorToInt(_skinData.HeadColor * 0.25f))));
 				headRenderer.SetPropertyBlock(block);
 			}
 		}
@@ -76,7 +77,7 @@ namespace Game.Infrastructure.Core.Lobby.SkinCustomization
 				var block = new MaterialPropertyBlock();
 				bodyMainRenderer.GetPropertyBlock(block);
 				block.SetVector(MainTextSt,
-					new Vector4(1, 1, 0.25f * _skinData.BodyColorMain % 1, 0.25f + (0.25f * Mathf.RoundToInt(_skinData.BodyColorMain * 0.25f))));
+					new Vector4(1, 1, 0.25f * _skinData.BodyColorMain % 1, 0.25f + (0.25f * Mathf.FloorToInt(_skinData.BodyColorMain * 0.25f))));
 				bodyMainRenderer.SetPropertyBlock(block);
 			}
 		}

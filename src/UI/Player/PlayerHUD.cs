@@ -50,6 +50,7 @@ namespace Game.Infrastructure.Core.UI.Player
         private IDisposable _moneySubscription;
         private IDisposable _staminaSubscription;
         private Coroutine _attentionRoutine;
+        private Sequence _attentionSequence;
         private float _targetStaminaAlpha = 0f;    
 
         private void Start()
@@ -121,6 +122,7 @@ namespace Game.Infrastructure.Core.UI.Player
             {
                 StopCoroutine(_attentionRoutine);
             }
+            _attentionSequence?.Kill();
             
             _attentionRoutine = StartCoroutine(AttentionRoutine(time));
         }
@@ -141,8 +143,7 @@ namespace Game.Infrastructure.Core.UI.Player
         }
 
         /// <summary>
-        /// Stopping the countdown here leaves its yoyo tween alive, so the panel is also forced
-        /// off.
+        /// Stops the countdown and its yoyo tween, and forces the panel off.
         /// </summary>
         private void OnDisable()
         {
@@ -150,6 +151,7 @@ namespace Game.Infrastructure.Core.UI.Player
             {
                 StopCoroutine(_attentionRoutine);
             }
+            _attentionSequence?.Kill();
             
             _attentionPanel.gameObject.SetActive(false);
         }
@@ -160,7 +162,7 @@ namespace Game.Infrastructure.Core.UI.Player
 
             float timer = time;
 
-            var sequence = DOTween.Sequence();
+            var sequence = _attentionSequence = DOTween.Sequence();
 
             sequence.Append(_attentionPanel
                     .DOFade(endValue: 0f, duration: 1f)
@@ -217,6 +219,8 @@ namespace Game.Infrastructure.Core.UI.Player
             _staminaSubscription?.Dispose();
             
             _quotaService.ClientLose -= OnLose;
+            _quotaService.ClientExpired -= OnExpired;
+            _quotaService.ClientNewQuota -= OnNewQuota;
             
             if (player.TryGetComponent(out PlayerCharge playerCharge))
             {
@@ -265,6 +269,10 @@ namespace Game.Infrastructure.Core.UI.Player
             
             _moneySubscription?.Dispose();
             _staminaSubscription?.Dispose();
+
+            // Destroyed before the local player, as on a scene change: its handlers come off it too.
+            if (SteamPlayer.Instance && _quotaService != null)
+                Unsubscribe(SteamPlayer.Instance);
         }
     }
 }

@@ -42,9 +42,9 @@ namespace Game.Infrastructure.Core.UI.Ship
         
         public override void OnStartClient()
         {
-            // SyncVar hooks do not fire for the initial state, so the quota text is drawn by hand;
-            // days text is not refreshed here.
+            // SyncVar hooks do not fire for the initial state, so both texts are drawn by hand.
             OnQuotaChanged(0, _quota);
+            OnDaysChanged(0, _dayRemaining);
         }
 
         [Server]

@@ -134,6 +134,9 @@ namespace Game.Infrastructure.Core.UI.Player.Inventory
         {
             SteamPlayer.LocalPlayerSpawned -= Subscribe;
             SteamPlayer.LocalPlayerDestroyed -= Unsubscribe;
+
+            if (SteamPlayer.Instance != null)
+                Unsubscribe(SteamPlayer.Instance);
         }
     }
 }

@@ -70,6 +70,7 @@ namespace Game.Infrastructure.Core.UI.Player.Inventory
         {
             SteamPlayer.LocalPlayerSpawned -= Subscribe;
             SteamPlayer.LocalPlayerDestroyed -= Unsubscribe;
+            _playerSubscription?.Dispose();
         }
     }
 }
