@@ -9,7 +9,7 @@ using UnityEngine.UI;
 
 namespace Example
 {
-    // The Game scene's menus (issue 8): pause, settings, lose panel and the network message panel.
+    // The Game scene's menus: pause, settings, lose panel and the network message panel.
     public static partial class World
     {
         /// <summary>The Game scene's lose panel, built before AddPlayerUiToGame: the PlayerHUD's _losePanel.</summary>

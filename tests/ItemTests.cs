@@ -21,7 +21,7 @@ using World = Example.World;
 
 namespace Game.Tests
 {
-    /// <summary>Issue 5: interaction, inventory, item use and thrown items, from the start with device input.</summary>
+    /// <summary>Interaction, inventory, item use and thrown items, from the start with device input.</summary>
     public class ItemTests : EngineTest
     {
         const string E = "<Keyboard>/e", Use = "<Mouse>/leftButton", AltUse = "<Mouse>/rightButton", Q = "<Keyboard>/q";

@@ -25,7 +25,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Issue 6: the ship's trip, the shop and printer, the shredder, the quota and the saves, from the start.
+    /// The ship's trip, the shop and printer, the shredder, the quota and the saves, from the start.
     /// </summary>
     public class TripTests : EngineTest
     {
