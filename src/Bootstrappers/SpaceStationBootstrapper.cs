@@ -38,8 +38,8 @@ namespace Game.Infrastructure.Core.Bootstrappers
         private async UniTaskVoid BuildLevelSequenceAsync(CancellationToken token)
         {
             // The seed is drawn from 0 to 32767.
-            var seed = new System.Random().Next(1 << 15);
-            var levelRandom = new System.Random(seed);
+            var seed = new Random().Next(1 << 15);
+            var levelRandom = new Random(seed);
 
             var generator = ServiceLocator.G.Get<ISpaceStationGenerator>();
             var spawnedRooms = await generator.GenerateAsync(6, seed, token);
@@ -76,9 +76,9 @@ namespace Game.Infrastructure.Core.Bootstrappers
             this.Log("Navmesh build complete");
 
             // Back into the station's own scene, where the generator put them.
-            var previewScene = gameObject.scene;
+            var stationScene = gameObject.scene;
             foreach (var room in spawnedRooms)
-                SceneManager.MoveGameObjectToScene(room.gameObject, previewScene);
+                SceneManager.MoveGameObjectToScene(room.gameObject, stationScene);
 
             SceneManager.UnloadSceneAsync(navmeshScene);
         }

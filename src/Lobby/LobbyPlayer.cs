@@ -8,7 +8,7 @@ namespace Game.Infrastructure.Core.Lobby
 {
     public class LobbyPlayer : NetworkBehaviour
     {
-        private ulong _id;
+        private ulong _steamId;
         private string _name;
         private bool _isReady;
 
@@ -20,7 +20,7 @@ namespace Game.Infrastructure.Core.Lobby
 
         public override void OnStartLocalPlayer()
         {
-            _id = SteamUser.GetSteamID().m_SteamID;
+            _steamId = SteamUser.GetSteamID().m_SteamID;
             _name = SteamFriends.GetPersonaName();
 
             _networkManager = NetworkManager.singleton as GameNetworkManager;
@@ -38,14 +38,14 @@ namespace Game.Infrastructure.Core.Lobby
         {
             if (!NetworkServer.active) return;
 
-            CmdStartGame();
+            ServerStartGame();
         }
 
         private LobbyPlayerData CreatePlayerData()
         {
             return new LobbyPlayerData
             {
-                Id = _id,
+                Id = _steamId,
                 Name = _name,
                 IsReady = _isReady
             };
@@ -53,7 +53,7 @@ namespace Game.Infrastructure.Core.Lobby
 
         #region Commands
 
-        private void CmdStartGame()
+        private void ServerStartGame()
         {
             _networkManager.ServerLoadScene("Game");
         }

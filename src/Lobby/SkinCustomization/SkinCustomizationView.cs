@@ -8,7 +8,7 @@ namespace Game.Infrastructure.Core.Lobby.SkinCustomization
 {
 	public class SkinCustomizationView : MonoBehaviour
 	{
-		private static readonly int MainTextSt = Shader.PropertyToID("_BaseMap_ST");
+		private static readonly int BaseMapSt = Shader.PropertyToID("_BaseMap_ST");
 
 		[SerializeField] private List<SerializedPair<GameObject, List<Renderer>>> _heads;
 		[SerializeField] private List<Renderer> _bodyMainRenderers;
@@ -46,11 +46,11 @@ namespace Game.Infrastructure.Core.Lobby.SkinCustomization
 		{
 			foreach (var serializedPair in _heads)
 			{
-				serializedPair.Key.gameObject.SetActive(false);
+				serializedPair.Key.SetActive(false);
 			}
 		
 			_skinData.Head = index;
-			_heads[index].Key.gameObject.SetActive(true);
+			_heads[index].Key.SetActive(true);
 			OnHeadColorChosen(_skinData.HeadColor);
 		}
 
@@ -62,7 +62,7 @@ namespace Game.Infrastructure.Core.Lobby.SkinCustomization
 			{
 				var block = new MaterialPropertyBlock();
 				headRenderer.GetPropertyBlock(block);
-				block.SetVector(MainTextSt,
+				block.SetVector(BaseMapSt,
 					new Vector4(1, 1, 0.25f * _skinData.HeadColor % 1, 0.25f + (0.25f * Mathf.FloorToInt(_skinData.HeadColor * 0.25f))));
 				headRenderer.SetPropertyBlock(block);
 			}
@@ -76,7 +76,7 @@ namespace Game.Infrastructure.Core.Lobby.SkinCustomization
 			{
 				var block = new MaterialPropertyBlock();
 				bodyMainRenderer.GetPropertyBlock(block);
-				block.SetVector(MainTextSt,
+				block.SetVector(BaseMapSt,
 					new Vector4(1, 1, 0.25f * _skinData.BodyColorMain % 1, 0.25f + (0.25f * Mathf.FloorToInt(_skinData.BodyColorMain * 0.25f))));
 				bodyMainRenderer.SetPropertyBlock(block);
 			}

@@ -205,7 +205,7 @@ namespace Game.Infrastructure.Core.UI.Player
         private void OnHealthChanged(float health)
         {
             // Charge is read as a 0 to 100 percentage, so 75 gives fill 0.75 and the text "75%".
-            _healthFillImage.fillAmount = health / 100f;
+            _healthFillImage.fillAmount = health / PlayerCharge.MaxCharge;
             _healthText.text = $"{Mathf.RoundToInt(health)}%";
         }
         

@@ -55,7 +55,7 @@ namespace Game.Infrastructure.Core.UI.Ship
         }
 
         [Server]
-        private void SetDays(int a)
+        private void SetDays(int _)
         {
             _dayRemaining = _quotaService.RemainingDays;
         }

@@ -125,7 +125,7 @@ namespace Game.Infrastructure.Core.UI.Player.Inventory
             }
             
             if (_playerInventory != null)
-                _baseHintView.gameObject.SetActive(_playerInventory.Slots[index].Id != 0);
+                _baseHintView.gameObject.SetActive(!_playerInventory.Slots[index].IsEmpty);
             
             _slots[index].Select();
         }

@@ -43,11 +43,11 @@ namespace Game.Infrastructure.Core.UI.Player.Inventory
                 
                 _playerSubscription = playerItemUsage.CurrentUseHint.Subscribe(hint =>
                 {
-                    bool enabled = !string.IsNullOrEmpty(hint);
+                    bool hasHint = !string.IsNullOrEmpty(hint);
                     
-                    _hintContainer.gameObject.SetActive(enabled);
+                    _hintContainer.gameObject.SetActive(hasHint);
 
-                    if (enabled)
+                    if (hasHint)
                     {
                         _hintText.text = hint;
                         

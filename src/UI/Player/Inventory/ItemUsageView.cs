@@ -43,15 +43,15 @@ namespace Game.Infrastructure.Core.UI.Player.Inventory
                 {
                     // Zero or negative progress hides the bar; any positive value shows it, with
                     // 0.4 filling 40 percent.
-                    bool enabled = progress > 0;
+                    bool hasProgress = progress > 0;
                     
                     // Toggles only on change to avoid calling SetActive on every progress tick.
-                    if (_progressContainer.activeSelf != enabled)
+                    if (_progressContainer.activeSelf != hasProgress)
                     {
-                        _progressContainer.SetActive(enabled);
+                        _progressContainer.SetActive(hasProgress);
                     }
 
-                    if (enabled)
+                    if (hasProgress)
                     {
                         _progressFillImage.fillAmount = progress;
                     }
