@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Cysharp.Threading.Tasks;
 using Game.Infrastructure.Core.Interactions.World;
@@ -299,16 +300,16 @@ namespace Game.Infrastructure.Core.Ship
             
             // The file lives at persistentDataPath/Saves/ship_save.json; the directory is created
             // on first save.
-            string fullPath = System.IO.Path.Combine(Application.persistentDataPath, SavePath, FileName);
-            string directory = System.IO.Path.GetDirectoryName(fullPath);
+            string fullPath = Path.Combine(Application.persistentDataPath, SavePath, FileName);
+            string directory = Path.GetDirectoryName(fullPath);
             
-            if (directory != null && !System.IO.Directory.Exists(directory))
+            if (directory != null && !Directory.Exists(directory))
             {
-                System.IO.Directory.CreateDirectory(directory);
+                Directory.CreateDirectory(directory);
             }
             
             string jsonString = JsonUtility.ToJson(_data);
-            System.IO.File.WriteAllText(fullPath, jsonString);
+            File.WriteAllText(fullPath, jsonString);
         }
 
         [Server]
@@ -317,15 +318,15 @@ namespace Game.Infrastructure.Core.Ship
             // Set first so a missing or unreadable file still counts as loaded and is not retried.
             _loaded = true;
 
-            string fullPath = System.IO.Path.Combine(Application.persistentDataPath, SavePath, FileName);
+            string fullPath = Path.Combine(Application.persistentDataPath, SavePath, FileName);
             
-            if (!System.IO.File.Exists(fullPath))
+            if (!File.Exists(fullPath))
             {
                 this.LogWarning("Save file doesn't exist");
                 return;
             }
             
-            string jsonString = System.IO.File.ReadAllText(fullPath);
+            string jsonString = File.ReadAllText(fullPath);
             // Overwrites the existing _data instance, so its Items list is replaced by the file's
             // contents.
             JsonUtility.FromJsonOverwrite(jsonString, _data);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Game.Infrastructure.Injection.ServiceLocator;
 using Game.Infrastructure.Utils;
 using Mirror;
 
@@ -10,7 +11,7 @@ namespace Game.Infrastructure.Core.Services.LobbyPlayers
     /// Server keeps the synced player list, and clients turn list callbacks into connect,
     /// disconnect and change events.
     /// </summary>
-    public class LobbyPlayersService : NetworkBehaviour, ILobbyPlayersService, Game.Infrastructure.Injection.ServiceLocator.IService
+    public class LobbyPlayersService : NetworkBehaviour, ILobbyPlayersService, IService
     {
         private readonly SyncList<LobbyPlayerData> _players = new();
 

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Game.Infrastructure.Injection.ServiceLocator;
 using Game.Infrastructure.Utils;
 using Mirror;
 using R3;
@@ -8,7 +9,7 @@ using UnityEngine;
 namespace Game.Infrastructure.Core.Services.Money
 {
     [Serializable]
-    public class MoneyService : NetworkBehaviour, IMoneyService, Game.Infrastructure.Injection.ServiceLocator.IService
+    public class MoneyService : NetworkBehaviour, IMoneyService, IService
     {
         /// <summary>
         /// Synced fields carry the state, and the hooks copy them into the reactive properties for

@@ -1,11 +1,12 @@
 using System;
 using System.IO;
+using Game.Infrastructure.Injection.ServiceLocator;
 using UnityEngine;
 
 namespace Game.Infrastructure.Core.Services.Settings
 {
     [Serializable]
-    public class SettingsService : ISettingsService, Game.Infrastructure.Injection.ServiceLocator.IService
+    public class SettingsService : ISettingsService, IService
     {
         private const string FileName = "settings.json";
         private const string SavePath = "Settings";

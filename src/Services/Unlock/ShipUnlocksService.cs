@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using Game.Infrastructure.Injection.ServiceLocator;
 using Game.Infrastructure.Networks;
 using Game.Infrastructure.Utils;
 using Mirror;
@@ -12,12 +13,12 @@ namespace Game.Infrastructure.Core.Services.Unlock
     /// Server owns the unlock set, and clients learn about new unlocks through SyncHashSet.OnAdd.
     /// The set is saved to disk only by the server.
     /// </summary>
-    public class ShipUnlocksService : NetworkBehaviour, IUnlocksService, Game.Infrastructure.Injection.ServiceLocator.IService
+    public class ShipUnlocksService : NetworkBehaviour, IUnlocksService, IService
     {
         private const string FileName = "ship_unlocks_save.json";
         private const string SavePath = "Saves";
         
-        private readonly SyncHashSet<int> _unlockedId = new();
+        private readonly SyncHashSet<int> _unlockedIds = new();
 
         private readonly Subject<int> _onItemUnlocked = new();
 
@@ -27,7 +28,7 @@ namespace Game.Infrastructure.Core.Services.Unlock
 
         public override void OnStartClient()
         {
-            _unlockedId.OnAdd += OnItemAdded;
+            _unlockedIds.OnAdd += OnItemAdded;
         }
 
         /// <summary>
@@ -50,7 +51,7 @@ namespace Game.Infrastructure.Core.Services.Unlock
         {
             // Add returns false for an id already present, so duplicates are ignored and not
             // logged.
-            if (_unlockedId.Add(id))
+            if (_unlockedIds.Add(id))
             {
                 this.Log($"Unlocked new static item with ID: {id}");
             }
@@ -70,9 +71,9 @@ namespace Game.Infrastructure.Core.Services.Unlock
             // The saved list is rebuilt from the synced set each time, so the file always mirrors
             // the current unlocks.
             _shipUnlockData.UnlocksIds.Clear();
-            foreach (int itemInteractionSet in _unlockedId)
+            foreach (int id in _unlockedIds)
             {
-                _shipUnlockData.UnlocksIds.Add(itemInteractionSet);
+                _shipUnlockData.UnlocksIds.Add(id);
             }
             
             string json = JsonUtility.ToJson(_shipUnlockData);
@@ -94,12 +95,12 @@ namespace Game.Infrastructure.Core.Services.Unlock
 
         public bool IsUnlocked(int id)
         {
-            return _unlockedId.Contains(id);
+            return _unlockedIds.Contains(id);
         }
         
-        private void OnItemAdded(int item)
+        private void OnItemAdded(int id)
         {
-            _onItemUnlocked.OnNext(item);
+            _onItemUnlocked.OnNext(id);
         }
 
         public override void OnStopServer()
@@ -109,7 +110,7 @@ namespace Game.Infrastructure.Core.Services.Unlock
 
         public override void OnStopClient()
         {
-            _unlockedId.OnAdd -= OnItemAdded;
+            _unlockedIds.OnAdd -= OnItemAdded;
         }
         
         private void OnDestroy()
