@@ -186,10 +186,10 @@ namespace Game.Infrastructure.Core.Enemy.CrawlerEnemy
             // Falls back to the victim root when there is no PlayerMovement or attach point.
             Transform t = Victim.transform;
 
-            if (Victim.TryGetComponent(out PlayerMovement movementPlayer) &&
-                movementPlayer.AttachPoint != null)
+            if (Victim.TryGetComponent(out PlayerMovement playerMovement) &&
+                playerMovement.AttachPoint != null)
             {
-                t = movementPlayer.AttachPoint;
+                t = playerMovement.AttachPoint;
             }
 
             // Zeroed local pose snaps the crawler exactly onto the attach point.
@@ -203,10 +203,10 @@ namespace Game.Infrastructure.Core.Enemy.CrawlerEnemy
             if (Victim == null)
                 return;
 
-            if (!Victim.TryGetComponent(out PlayerVoiceController component))
+            if (!Victim.TryGetComponent(out PlayerVoiceController voiceController))
                 return;
 
-            component.SetMouthCovered(value);
+            voiceController.SetMouthCovered(value);
         }
 
         private async UniTaskVoid DetachAfterDelayAsync(CancellationToken token)

@@ -73,7 +73,7 @@ namespace Game.Infrastructure.Core.Items.RepairableItems
                 var point = itemAnchors[startIndex++ % itemAnchors.Count];
                 var spawnedItem = Instantiate(networkItem, point.position, point.rotation);
                 manager.MoveObjectToScene(spawnedItem, point.gameObject.scene.name, true);
-                NetworkServer.Spawn(spawnedItem.gameObject, null);
+                NetworkServer.Spawn(spawnedItem.gameObject);
             }
         }
 

@@ -42,13 +42,13 @@ namespace Game.Infrastructure.Core.Items.ShipItems
 
             if (itemData == null || itemData.WorldItemPrefab == null)
             {
-                LoggerExtension.LogError(this, "Invalid ItemData or missing WorldItemPrefab");
+                this.LogError("Invalid ItemData or missing WorldItemPrefab");
                 return;
             }
 
             _printQueue.Enqueue(itemData);
             
-            LoggerExtension.Log(this, $"Queued for printing: {itemData.name}. Queue size: {_printQueue.Count}");
+            this.Log($"Queued for printing: {itemData.name}. Queue size: {_printQueue.Count}");
 
             // Only one print loop runs at a time; a running loop picks up newly queued items on
             // its next iteration.

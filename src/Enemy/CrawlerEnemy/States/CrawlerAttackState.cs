@@ -47,9 +47,9 @@ namespace Game.Infrastructure.Core.Enemy.CrawlerEnemy.States
             _enemy.transform.Rotate(1500f * Time.deltaTime, 0, 0);
 
             // Progress past 1 still lands on the target because Vector3.Lerp clamps.
-            if (_jumpProgress >= 1f && _target.TryGetComponent(out NetworkIdentity netId))
+            if (_jumpProgress >= 1f && _target.TryGetComponent(out NetworkIdentity targetIdentity))
             {
-                _enemy.ExecuteAttackAndDestroy(netId);
+                _enemy.ExecuteAttackAndDestroy(targetIdentity);
             }
         }
     }

@@ -65,8 +65,8 @@ namespace Game.Infrastructure.Core.Enemy.WanderingEnemies.JellyEnemy
         /// </summary>
         public Transform GetClosestPlayer(float radius)
         {
-            var ps = gameObject.scene.GetPhysicsScene();
-            int hitCount = ps.OverlapSphere(
+            var physicsScene = gameObject.scene.GetPhysicsScene();
+            int hitCount = physicsScene.OverlapSphere(
                 transform.position,
                 radius,
                 _detectionResults,
@@ -84,7 +84,7 @@ namespace Game.Infrastructure.Core.Enemy.WanderingEnemies.JellyEnemy
                 float distanceToPlayer = Vector3.Distance(transform.position, player.position);
                 
                 // The ray stops at the player's distance, so only obstacles between the two count.
-                if(!ps.Raycast(
+                if(!physicsScene.Raycast(
                     transform.position, 
                     directionToPlayer, 
                     out _, 

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using Game.Infrastructure.Core.Interactions.World;
 using Game.Infrastructure.Core.Player.Minigames;
@@ -18,7 +17,7 @@ namespace Game.Infrastructure.Core.Items.RepairableItems.Hole
         public override float GetUseHoldTime(ItemData itemData)
         {
             var result = base.GetUseHoldTime(itemData);
-            if (result <= 0) return System.Single.PositiveInfinity;
+            if (result <= 0) return float.PositiveInfinity;
             return result;
         }
         

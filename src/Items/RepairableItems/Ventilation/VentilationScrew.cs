@@ -1,4 +1,3 @@
-using System;
 using Game.Infrastructure.Core.Interactions.World;
 using Game.Infrastructure.Core.Player.Minigames;
 using Mirror;
@@ -26,7 +25,7 @@ namespace Game.Infrastructure.Core.Items.RepairableItems.Ventilation
         
         public override float GetUseHoldTime(ItemData itemData)
         {
-            return Single.PositiveInfinity;
+            return float.PositiveInfinity;
         }
         
         public void AddProgressFromClient(float amountToAdd)

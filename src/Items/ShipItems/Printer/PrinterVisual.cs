@@ -63,7 +63,7 @@ namespace Game.Infrastructure.Core.Items.ShipItems.Printer
                 {
                     Collider col = renderer.GetComponent<Collider>();
                     
-                    if (col == null && renderer is MeshRenderer meshRenderer)
+                    if (col == null && renderer is MeshRenderer)
                     {
                         var meshCollider = renderer.gameObject.AddComponent<MeshCollider>();
                         // Convex is required for a mesh collider under a non-kinematic body and

@@ -1,5 +1,4 @@
 using Cysharp.Threading.Tasks;
-using Game.Infrastructure.Core.Items.ShipItems.Shredder;
 using Game.Infrastructure.Core.Interactions.World;
 using Game.Infrastructure.Core.Player.Charge;
 using Game.Infrastructure.Core.Services.Money;
