@@ -75,14 +75,14 @@ namespace Game.Infrastructure.Core.Player
         {
             // Subscribe for player events
             _playerInventory.SlotChanged += CmdOnSlotChanged;
-            _playerInventory.CurrentSlotChanged += OnCurrentSlotChanged;
+            _playerInventory.CurrentSlotChanged += CmdOnCurrentSlotChanged;
         }
 
         public override void OnStopLocalPlayer()
         {
             // Unsubscribe for player events
             _playerInventory.SlotChanged -= CmdOnSlotChanged;
-            _playerInventory.CurrentSlotChanged -= OnCurrentSlotChanged;
+            _playerInventory.CurrentSlotChanged -= CmdOnCurrentSlotChanged;
         }
 
         #region Server
@@ -98,7 +98,7 @@ namespace Game.Infrastructure.Core.Player
         }
 
         [Command]
-        private void OnCurrentSlotChanged(int _)
+        private void CmdOnCurrentSlotChanged(int _)
         {
             // Always get current slot instead of just an event argument
             var slot = _playerInventory.Slots[_playerInventory.CurrentSlotIndex];

@@ -65,7 +65,7 @@ namespace Game.Infrastructure.Core.Player.Audio
                 return;
             _audioService = ServiceLocator.G.Get<IAudioService>();
             _steamPlayer.LocalEnvironmentChanged += OnEnvironmentChanged;
-            _inventoryView.ItemThrowed += PlaySoundThrowItem;
+            _inventoryView.ItemThrown += PlaySoundThrowItem;
             _inventoryView.ItemPickedUp += PlaySoundPickUpItem;
             _moneyService = ServiceLocator.G.Get<IMoneyService>();
 
@@ -310,7 +310,7 @@ namespace Game.Infrastructure.Core.Player.Audio
         /// </summary>
         private void OnDestroy()
         {
-            _inventoryView.ItemThrowed -= PlaySoundThrowItem;
+            _inventoryView.ItemThrown -= PlaySoundThrowItem;
             _inventoryView.ItemPickedUp -= PlaySoundPickUpItem;
             _steamPlayer.LocalEnvironmentChanged -= OnEnvironmentChanged;
         }

@@ -33,7 +33,7 @@ namespace Game.Infrastructure.Core.Player.Inventory
         private ItemVisuals _fppVisuals;
         private int _fppItemId;
 
-        public event Action ItemThrowed;
+        public event Action ItemThrown;
         public event Action ItemPickedUp;
 
         public bool IsChargingThrow { get; private set; }
@@ -101,7 +101,7 @@ namespace Game.Infrastructure.Core.Player.Inventory
             SetAiming(false);
             CmdThrow(_throwMultiplier.Value);
             _throwMultiplier.Value = 0f;
-            ItemThrowed?.Invoke();
+            ItemThrown?.Invoke();
         }
 
         /// <summary>

@@ -57,11 +57,11 @@ namespace Game.Infrastructure.Core.Player.Inventory
         public ReadOnlyReactiveProperty<Sprite> MissingItemIcon
             => _missingItemIcon;
 
-        public void SetEnabled(bool enabled)
+        public void SetEnabled(bool isEnabled)
         {
-            _enabled = enabled;
+            _enabled = isEnabled;
 
-            if (!enabled)
+            if (!isEnabled)
                 ResetHold();
         }
 
