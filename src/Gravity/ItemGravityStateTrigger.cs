@@ -80,11 +80,11 @@ namespace Game.Infrastructure.Core.Gravity
             if (IsForcedZeroGravity)
                 return;
 
-            var ps = gameObject.scene.GetPhysicsScene();
+            var physicsScene = gameObject.scene.GetPhysicsScene();
 
             // The box is axis aligned and uses the collider's world bounds, so a rotated item
             // tests a slightly larger area than its shape.
-            int hitCount = ps.OverlapBox(
+            int hitCount = physicsScene.OverlapBox(
                 transform.position,
                 _worldItem.Collider.bounds.extents,
                 _colliders,

@@ -20,19 +20,19 @@ namespace Game.Infrastructure.Core.Interactions.World.Actions
         /// <summary>
         /// The target may be null in every phase.
         /// </summary>
-        public virtual void StartUse(SteamPlayer steamPlayer, [CanBeNull] NetworkBehaviour networkIdentity)
+        public virtual void StartUse(SteamPlayer steamPlayer, [CanBeNull] NetworkBehaviour target)
         {
         }
 
-        public virtual void StopUse(SteamPlayer steamPlayer, [CanBeNull] NetworkBehaviour networkIdentity)
+        public virtual void StopUse(SteamPlayer steamPlayer, [CanBeNull] NetworkBehaviour target)
         {
         }
 
-        public virtual void UpdateUse(SteamPlayer steamPlayer, [CanBeNull] NetworkBehaviour networkIdentity)
+        public virtual void UpdateUse(SteamPlayer steamPlayer, [CanBeNull] NetworkBehaviour target)
         {
         }
 
-        public virtual void CompleteUse(SteamPlayer steamPlayer, [CanBeNull] NetworkBehaviour networkIdentity)
+        public virtual void CompleteUse(SteamPlayer steamPlayer, [CanBeNull] NetworkBehaviour target)
         {
         }
     }

@@ -8,7 +8,7 @@ using UnityEngine;
 
 namespace Game.Infrastructure.Core.Interactions.World.Actions.Base
 {
-    [System.Serializable]
+    [Serializable]
     public abstract class BaseRepairTargetUseAction : ItemUseAction
     {
         /// <summary>

@@ -22,13 +22,13 @@ namespace Game.Infrastructure.Core.Interactions.World.Actions.Base
 
         public override byte[] OnCollisionEnterHandler(Collision collision, WorldItem item)
         {
-            var impactForce = collision.relativeVelocity.magnitude;
+            var impactSpeed = collision.relativeVelocity.magnitude;
             
-            if (impactForce < _minCollisionVelocity) return item.State;
+            if (impactSpeed < _minCollisionVelocity) return item.State;
             
             // Volume grows with impact speed from _minVolume to 1. With min 1, max 10 and impact
             // 5.5 it is 0.5; impacts at or above 10 are 1.
-            float volume = Mathf.Clamp(Mathf.InverseLerp(_minCollisionVelocity, _maxCollisionVelocity, impactForce), _minVolume, 1f);
+            float volume = Mathf.Clamp(Mathf.InverseLerp(_minCollisionVelocity, _maxCollisionVelocity, impactSpeed), _minVolume, 1f);
             
             int soundHash = Animator.StringToHash(_soundName);
             

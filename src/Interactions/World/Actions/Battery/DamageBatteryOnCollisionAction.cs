@@ -4,7 +4,7 @@ using UnityEngine;
 
 namespace Game.Infrastructure.Core.Interactions.World.Actions.Battery
 {
-    [System.Serializable]
+    [Serializable]
     public class DamageBatteryOnCollisionAction : ItemCollideAction
     {
         [SerializeField]

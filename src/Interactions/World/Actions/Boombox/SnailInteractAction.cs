@@ -4,7 +4,7 @@ using UnityEngine;
 
 namespace Game.Infrastructure.Core.Interactions.World.Actions.Boombox
 {
-    [System.Serializable]
+    [Serializable]
     public class SnailInteractAction : ItemInteractAction
     {
         /// <summary>

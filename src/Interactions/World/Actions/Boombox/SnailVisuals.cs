@@ -133,10 +133,10 @@ namespace Game.Infrastructure.Core.Interactions.World.Actions.Boombox
                         worldItem.Collider.isTrigger = true;
 
                     }
-                    var netT = worldItem.GetComponent<NetworkTransformUnreliable>();
+                    var networkTransform = worldItem.GetComponent<NetworkTransformUnreliable>();
                     // Disabled so synced transform updates cannot overwrite the local pose set
                     // below.
-                    if (netT != null) netT.enabled = false;
+                    if (networkTransform != null) networkTransform.enabled = false;
                     // A parent that has not spawned on this client falls back to world space, so
                     // Position and Rotation are then read as local to the scene root.
                     if (data.ParentNetId != 0 && NetworkClient.spawned.TryGetValue(data.ParentNetId, out var parentIdentity))
@@ -199,7 +199,7 @@ namespace Game.Infrastructure.Core.Interactions.World.Actions.Boombox
     /// Pose fields are stored as plain floats so JSON gets simple numbers; the Vector3 and
     /// Quaternion wrappers are left out of JSON.
     /// </summary>
-    [System.Serializable]
+    [Serializable]
     public class SnailData : BoomboxData
     {
         public bool IsStuck = false;

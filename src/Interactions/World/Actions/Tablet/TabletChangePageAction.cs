@@ -33,8 +33,7 @@ namespace Game.Infrastructure.Core.Interactions.World.Actions.Tablet
             if (_isForward) state.PageCounter++;
             else state.PageCounter--;
 
-            var newState = state.Serialize();
-            playerInventory.ChangeItemData(newState);
+            playerInventory.ChangeItemData(state.Serialize());
 
             // Must match ItemAudioConfig keys, which hash entry names the same way.
             var hash = Animator.StringToHash(_clickSoundName);

@@ -19,7 +19,7 @@ namespace Game.Infrastructure.Core.Interactions.World.Actions.Base.UseActions
             return !data.IsConsumed;
         }
 
-        public override void CompleteUse(SteamPlayer steamPlayer, NetworkBehaviour networkIdentity)
+        public override void CompleteUse(SteamPlayer steamPlayer, NetworkBehaviour target)
         {
             if (!steamPlayer.TryGetComponent<PlayerInventory>(out var playerInventory)) return;
             var data = ItemStateData.Deserialize<ConsumableData>(playerInventory.Slots[playerInventory.CurrentSlotIndex].State);
