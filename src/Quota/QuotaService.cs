@@ -133,9 +133,9 @@ namespace Game.Infrastructure.Core.Quota
                 
                 // All the team's money is taken before the check, so a missed quota also leaves
                 // the balance empty.
-                int value = moneyService.RemoveMoney();
+                int depositedMoney = moneyService.RemoveMoney();
                 
-                if (value < CurrentQuota)
+                if (depositedMoney < CurrentQuota)
                 {
                     Expired?.Invoke();
                     RpcClientExpired();
@@ -159,9 +159,9 @@ namespace Game.Infrastructure.Core.Quota
                 {
                     Done?.Invoke();
                     
-                    // Example: value 230, quota 100, 50 dollars per ticket gives surplus 130,
+                    // Example: 230 deposited, quota 100, 50 dollars per ticket gives surplus 130,
                     // which makes 2 tickets and puts 30 back as money.
-                    int surplus = value - CurrentQuota;
+                    int surplus = depositedMoney - CurrentQuota;
                     
                     // A DollarsPerTicket of zero or below would divide by zero, so then the
                     // surplus is neither converted nor returned.
@@ -218,10 +218,10 @@ namespace Game.Infrastructure.Core.Quota
         }
 
         [Server]
-        private void OnGameStateChanged(bool state)
+        private void OnGameStateChanged(bool started)
         {
             // A game-state change to false marks the end of a day.
-            if (state == false)
+            if (started == false)
             {
                 PassDay();
             }

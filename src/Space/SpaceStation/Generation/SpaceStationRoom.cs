@@ -86,15 +86,15 @@ namespace Game.Infrastructure.Core.Space.SpaceStation.Generation
                     {
                         GameObject itemPrefab = itemData.WorldItemPrefab.gameObject;
 
-                        GameObject spawnedItem = UnityEngine.Object.Instantiate(itemPrefab, anchorData.Anchor.position, anchorData.Anchor.rotation);
+                        GameObject spawnedItem = Instantiate(itemPrefab, anchorData.Anchor.position, anchorData.Anchor.rotation);
 
                         var manager = NetworkManager.singleton as GameNetworkManager;
-                        var spawnedNi = spawnedItem.GetComponent<NetworkIdentity>();
-                        if (manager != null && spawnedNi != null)
+                        var spawnedIdentity = spawnedItem.GetComponent<NetworkIdentity>();
+                        if (manager != null && spawnedIdentity != null)
                         {
                             // Moved into this room's scene before spawning, so the object is
                             // created on clients in the same scene as the room.
-                            manager.MoveObjectToScene(spawnedNi, gameObject.scene.name);
+                            manager.MoveObjectToScene(spawnedIdentity, gameObject.scene.name);
                         }
 
                         NetworkServer.Spawn(spawnedItem);
@@ -134,11 +134,11 @@ namespace Game.Infrastructure.Core.Space.SpaceStation.Generation
                     if (anchor == null) continue;
 
                     var itemInstance = Instantiate(group.Prefab, anchor.position, anchor.rotation);
-                    var spawnedNi = itemInstance.GetComponent<NetworkIdentity>();
+                    var spawnedIdentity = itemInstance.GetComponent<NetworkIdentity>();
 
-                    if (manager != null && spawnedNi != null)
+                    if (manager != null && spawnedIdentity != null)
                     {
-                        manager.MoveObjectToScene(spawnedNi, gameObject.scene.name);
+                        manager.MoveObjectToScene(spawnedIdentity, gameObject.scene.name);
                     }
 
                     NetworkServer.Spawn(itemInstance.gameObject);
@@ -167,10 +167,10 @@ namespace Game.Infrastructure.Core.Space.SpaceStation.Generation
 
             // A new System.Random per call, independent of UnityEngine.Random's seed.
             var rnd = new System.Random();
-            var transformPoint = _repairableAnchors[rnd.Next(_repairableAnchors.Count)];
+            var anchor = _repairableAnchors[rnd.Next(_repairableAnchors.Count)];
 
-            item.gameObject.transform.position = transformPoint.transform.position;
-            item.gameObject.transform.rotation = transformPoint.transform.rotation;
+            item.transform.position = anchor.position;
+            item.transform.rotation = anchor.rotation;
 
             item.GenerateItems(_itemsAnchors);
             RepairableAttached = true;
@@ -220,8 +220,7 @@ namespace Game.Infrastructure.Core.Space.SpaceStation.Generation
             var localColliders = GetComponentsInChildren<BoxCollider>();
             if (localColliders.Length == 0) return false;
 
-            var scene = gameObject.scene;
-            var physicsScene = scene.GetPhysicsScene();
+            var physicsScene = gameObject.scene.GetPhysicsScene();
 
             foreach (var col in localColliders)
             {
