@@ -52,7 +52,8 @@ namespace Example
 
             var hallway = StationRoom("Hallway", 4f, 8f, true, 0, 2);
             Repairs(hallway, RepairableItemType.Hole, new Vector3(1.8f, 1.5f, 2f));
-            EnemyAnchors(hallway, (SpawnLocationType.Wall, new Vector3(1.8f, 2f, 0f)), (SpawnLocationType.Ceiling, new Vector3(0f, RoomHeight - 0.2f, 1f)));
+            EnemyAnchors(hallway, (SpawnLocationType.Floor, new Vector3(0f, 0.2f, -2f)), (SpawnLocationType.Wall, new Vector3(1.8f, 2f, 0f)),
+                (SpawnLocationType.Ceiling, new Vector3(0f, RoomHeight - 0.2f, 1f)));
 
             var storage = StationRoom("Storage", 10f, 10f, false, 0, 1, 2);
             Repairs(storage, RepairableItemType.Hole, new Vector3(-4.8f, 1.5f, 2f), new Vector3(-4.8f, 1.5f, -2f));
