@@ -22,6 +22,12 @@ namespace Game.Infrastructure.Core.Player.Minigames
         private Vector2 _pointer;
         private CancellationTokenSource _audioTokenSource;
 
+        /// <summary>
+        /// A turn the minigame reports: clockwise, and at most half a circle a frame, as the
+        /// pointer's angle moves by at most 180 degrees.
+        /// </summary>
+        public static bool IsTurn(float turns) => turns > 0f && turns <= 0.5f;
+
         [TargetRpc]
         public void TargetStartMinigame(NetworkBehaviour target)
         {
@@ -78,7 +84,7 @@ namespace Game.Infrastructure.Core.Player.Minigames
             // Clockwise on screen is a falling angle.
             var turns = -Mathf.DeltaAngle(before, after) / 360f;
 
-            if (turns > 0f)
+            if (IsTurn(turns))
                 _target.AddProgressFromClient(turns);
         }
 

@@ -29,8 +29,7 @@ namespace Game.Infrastructure.Core.Items.RepairableItems.Hole
         [Command(requiresAuthority = false)]
         public void CmdAddProgress(float amountToAdd)
         {
-            // A client's turn is at most half a circle a frame.
-            if (IsRepaired || !(amountToAdd > 0f && amountToAdd <= 0.5f)) return;
+            if (IsRepaired || !PlayerScrewMinigame.IsTurn(amountToAdd)) return;
             
             _currentProgress += amountToAdd;
             

@@ -36,8 +36,7 @@ namespace Game.Infrastructure.Core.Items.RepairableItems.Ventilation
         [Command(requiresAuthority = false)]
         public void CmdAddProgress(float amountToAdd)
         {
-            // A client's turn is at most half a circle a frame.
-            if (IsRepaired || !(amountToAdd > 0f && amountToAdd <= 0.5f)) return;
+            if (IsRepaired || !PlayerScrewMinigame.IsTurn(amountToAdd)) return;
             
             _currentProgress += amountToAdd;
             
