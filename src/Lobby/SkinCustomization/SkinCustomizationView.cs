@@ -62,8 +62,7 @@ namespace Game.Infrastructure.Core.Lobby.SkinCustomization
 			{
 				var block = new MaterialPropertyBlock();
 				headRenderer.GetPropertyBlock(block);
-				block.SetVector(BaseMapSt,
-					new Vector4(1, 1, 0.25f * _skinData.HeadColor % 1, 0.25f + (0.25f * Mathf.FloorToInt(_skinData.HeadColor * 0.25f))));
+				block.SetVector(BaseMapSt, AtlasOffset(_skinData.HeadColor));
 				headRenderer.SetPropertyBlock(block);
 			}
 		}
@@ -76,10 +75,18 @@ namespace Game.Infrastructure.Core.Lobby.SkinCustomization
 			{
 				var block = new MaterialPropertyBlock();
 				bodyMainRenderer.GetPropertyBlock(block);
-				block.SetVector(BaseMapSt,
-					new Vector4(1, 1, 0.25f * _skinData.BodyColorMain % 1, 0.25f + (0.25f * Mathf.FloorToInt(_skinData.BodyColorMain * 0.25f))));
+				block.SetVector(BaseMapSt, AtlasOffset(_skinData.BodyColorMain));
 				bodyMainRenderer.SetPropertyBlock(block);
 			}
+		}
+
+		/// <summary>
+		/// The colours sit four to a row of the atlas: colour 3 is the last of the first row,
+		/// colour 4 the first of the next.
+		/// </summary>
+		private static Vector4 AtlasOffset(int color)
+		{
+			return new Vector4(1, 1, 0.25f * color % 1, 0.25f + (0.25f * Mathf.FloorToInt(color * 0.25f)));
 		}
 
 		private void OnDestroy()
