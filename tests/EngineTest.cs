@@ -35,6 +35,12 @@ namespace Game.Tests
         {
             Example.World.Load();
             Run(1f);
+            HostFromMenu();
+        }
+
+        /// <summary>From the main menu: the Host button, the lobby's Start button, into the Game scene.</summary>
+        protected static void HostFromMenu()
+        {
             Media.Click("HostButton");
             Run(1f);
             Media.Click("StartButton");

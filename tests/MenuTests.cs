@@ -165,10 +165,7 @@ namespace Game.Tests
             Assert.Equal(0.5f, Media.AudioPlays.Last().Volume, 3);
 
             // The saved USB Mic is unplugged now: the player records from the default device.
-            Media.Click("HostButton");
-            Run(1f);
-            Media.Click("StartButton");
-            Run(1f);
+            HostFromMenu();
             Assert.Null(NetworkClient.localPlayer.GetComponentInChildren<VcMicAudioInput>().SelectedDevice);
             Assert.DoesNotContain(Log, l => l.StartsWith("Exception") || l.StartsWith("Error"));
         }

@@ -200,10 +200,7 @@ namespace Game.Tests
             Run(1f);
             Assert.True(File.Exists(Path.Combine(DataPath, "Saves", $"player_{Steam.SteamId}.json")));
 
-            Media.Click("HostButton");
-            Run(1f);
-            Media.Click("StartButton");
-            Run(1f);
+            HostFromMenu();
             var slot = Player.GetComponent<PlayerInventory>().Slots[0];
             Assert.Equal(battery, slot.Id);
             Assert.Equal(state, slot.State);

@@ -330,10 +330,7 @@ namespace Game.Tests
             G.Get<ILobby>().LeaveLobby();
             Run(1f);
 
-            Media.Click("HostButton");
-            Run(1f);
-            Media.Click("StartButton");
-            Run(1f);
+            HostFromMenu();
             Assert.Equal((40, 1), (Money.Money.CurrentValue, Money.Tickets.CurrentValue));
             Assert.Equal(2, Quota.RemainingDays);
             // The ship's quota monitor shows the restored quota and days.
